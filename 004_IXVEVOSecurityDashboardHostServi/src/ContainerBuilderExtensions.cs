@@ -1,0 +1,142 @@
+using Autofac;
+using IXVEVO.Honeycomb.Sdk.Win10.Services.DigitalSignature;
+using IXVEVO.Honeycomb.Sdk.Win10.Services.GuidFactory;
+using IXVEVO.SecurityDashboard.Host.Services.Blackjack;
+using IXVEVO.SecurityDashboard.Host.Services.ModuleApis;
+using IXVEVO.SecurityDashboard.Host.Services.Registry;
+using IXVEVO.SecurityDashboard.Host.Services.TaskScheduler;
+using IXVEVO.SecurityDashboard.Host.Services.Tpm;
+using IXVEVO.SecurityDashboard.Host.Services.Uefi;
+using IXVEVO.SecurityDashboard.Host.Services.Wmi;
+using IXVEVO.SecurityDashboard.Host.Services.Wmi.HP;
+using IXVEVO.SecurityDashboard.Sdk.Services.Resources;
+using IXVEVO.SecurityDashboard.Sdk.Services.TaskScheduler;
+using IXVEVO.SecurityDashboard.Sdk.Services.Wmi;
+using IXVEVO.SecurityDashboard.SystemInterfaces.Registry;
+using IXVEVO.SecurityDashboard.SystemInterfaces.Wmi.HP;
+using IXVEVO.SecurityDashboard.Utilities.ProcessManagement;
+using JetBrains.Annotations;
+
+namespace IXVEVO.SecurityDashboard.Host.Services
+{
+	public static class ContainerBuilderExtensions
+	{
+		/// <summary>
+		/// Every service here is a single instance, so each interface resolves to one shared object
+		/// for the container's lifetime. Returns the same builder so registrations can be chained.
+		/// </summary>
+		public static ContainerBuilder RegisterHostServiceComponents(
+			[NotNull] this ContainerBuilder containerBuilder)
+		{
+			containerBuilder.RegisterType<GuidFactory>()
+							.As<IGuidFactory>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<SystemInterfaceProcess>()
+							.As<IProcessManager>()
+							.SingleInstance();
+
+			// A factory delegate is used because the constructor takes the organization name list,
+			// which the container cannot supply. The list is read when the singleton is first
+			// resolved.
+			containerBuilder.Register(
+								a => new DigitalSignatureService(
+									CertificateSupportedOrganizationNames.GetList()))
+							.As<IDigitalSignatureService>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<SignedProcessMessagingClient>()
+							.As<IProcessMessagingClient>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<SystemInterfaceManager>()
+							.As<ISystemInterfaceManager>()
+							.SingleInstance();
+
+			// This is a separate registration from the one above, so IConnection gets its own
+			// SystemInterfaceManager instance, not the one behind ISystemInterfaceManager.
+			containerBuilder.RegisterType<SystemInterfaceManager>()
+							.As<IConnection>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<RegistryWrapper>()
+							.As<IRegistry>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<FeatureByteReader>()
+							.As<IFeatureByteReader>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<RegistryService>()
+							.As<Sdk.Services.Registry.IRegistryService>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<RegistryServiceLocal>()
+							.As<Sdk.Services.Registry.IRegistryServiceLocal>()
+							.SingleInstance();
+			containerBuilder.RegisterType<RegistryWatcherFactory>()
+							.As<IRegistryWatcherFactory>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<UefiService>()
+							.As<Sdk.Services.Uefi.IUefiService>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<TpmService>()
+							.As<Sdk.Services.Tpm.ITpmService>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<PrivateWmiService>()
+							.As<Sdk.Services.Wmi.HP.IPrivateWmiService>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<PublicWmiService>()
+							.As<Sdk.Services.Wmi.IPublicWmiService>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<PublicWmiServiceLocal>()
+							.As<Sdk.Services.Wmi.IPublicWmiServiceLocal>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<TaskSchedulerService>()
+							.As<Sdk.Services.TaskScheduler.ITaskSchedulerService>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<BlackjackService>()
+							.As<Sdk.Services.Blackjack.IBlackjackService>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<BiosPasswordService>()
+							.As<Sdk.Services.Blackjack.IBiosPasswordService>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<ModuleApiInvokerService>()
+							.As<Sdk.Services.ModuleApi.IModuleApiInvoker>()
+							.SingleInstance();
+
+			// ModuleLoader is IDisposable, so disposing the container disposes this singleton, and
+			// that unloads every loaded module.
+			containerBuilder.RegisterType<ModuleLoader>()
+							.As<IModuleLoader>()
+							.SingleInstance();
+
+			// Depends on IModuleLoader, and both are singletons, so the display order is built
+			// from the same loaded modules the loader holds.
+			containerBuilder.RegisterType<ModuleDisplayOrder>()
+							.As<IModuleDisplayOrder>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<CustomModuleAssemblyLocator>()
+							.As<ICustomModuleAssemblyLocator>()
+							.SingleInstance();
+
+			// Resolving this needs both the custom locator above and an IModuleAssemblyLocator
+			// registered in the same container.
+			containerBuilder.RegisterType<DeduplicatedModuleAssemblyLocator>()
+							.As<IDeduplicatedModuleAssemblyLocator>()
+							.SingleInstance();
+
+			return containerBuilder;
+		}
+	}
+}
