@@ -8,6 +8,6 @@ namespace IXVEVO.SecurityDashboard.Sdk.Services._Emulator
         /// <summary>
         /// Fixed at first use, from the running account's SID under HKEY_USERS.
         /// </summary>
-        public static string Location = Registry.Users.Name + "\\" + WindowsIdentity.GetCurrent().User.Value + "\\SOFTWARE\\HP\\_development\\HP Security Dashboard\\";
+        public static string Location = Microsoft.Win32.Registry.Users.Name + "\\" + WindowsIdentity.GetCurrent().User.Value + "\\SOFTWARE\\HP\\_development\\HP Security Dashboard\\";
     }
 }
