@@ -1,10 +1,16 @@
 using Autofac;
 using IXVEVO.Honeycomb.Sdk.Win10.Services.DigitalSignature;
 using IXVEVO.Honeycomb.Sdk.Win10.Services.GuidFactory;
+using IXVEVO.SecurityDashboard.Host.Services.AgentPolicy;
+using IXVEVO.SecurityDashboard.Host.Services.AgentUpload;
+using IXVEVO.SecurityDashboard.Host.Services.Alerts;
+using IXVEVO.SecurityDashboard.Host.Services.AppHealth;
 using IXVEVO.SecurityDashboard.Host.Services.Blackjack;
+using IXVEVO.SecurityDashboard.Host.Services.LogCollection;
 using IXVEVO.SecurityDashboard.Host.Services.ModuleApis;
 using IXVEVO.SecurityDashboard.Host.Services.Registry;
 using IXVEVO.SecurityDashboard.Host.Services.TaskScheduler;
+using IXVEVO.SecurityDashboard.Host.Services.Telemetry;
 using IXVEVO.SecurityDashboard.Host.Services.Tpm;
 using IXVEVO.SecurityDashboard.Host.Services.Uefi;
 using IXVEVO.SecurityDashboard.Host.Services.Wmi;
@@ -124,6 +130,85 @@ namespace IXVEVO.SecurityDashboard.Host.Services
 			// from the same loaded modules the loader holds.
 			containerBuilder.RegisterType<ModuleDisplayOrder>()
 							.As<IModuleDisplayOrder>()
+							.SingleInstance();
+
+			// AlertService holds the alerts, so both of its interfaces resolve to the one instance.
+			containerBuilder.RegisterType<AlertService>()
+							.As<Sdk.Services.Alerts.IAlertService>()
+							.As<Sdk.Services.Alerts.IAlertResolver>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<AlertViewModelManager>()
+							.As<IAlertViewModelManager>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<AgentPolicy.AgentPolicy>()
+							.As<IAgentPolicy>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<NavigationService>()
+							.As<Sdk.Services.INavigationService>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<NotificationAreaProvider>()
+							.As<INotificationAreaProvider>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<ModuleUpdateState>()
+							.As<Sdk.Services.IModuleUpdateState>()
+							.SingleInstance();
+
+			// One instance: the health that modules report is the health the app health controller reads.
+			containerBuilder.RegisterType<ModuleUpdateHealth>()
+							.As<Sdk.Services.IModuleUpdateHealth>()
+							.As<Sdk.Services.AppHealth.IModuleHealthController>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<ModuleLoggingStatus>()
+							.As<Sdk.Services.IModuleLoggingStatus>()
+							.SingleInstance();
+
+			// Startables: the container calls Start when it is built.
+			containerBuilder.RegisterType<AppHealthController>()
+							.As<Sdk.Services.AppHealth.IAppHealthController>()
+							.As<IStartable>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<TelemetryService>()
+							.As<IStartable>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<ModuleContextMenu>()
+							.As<Sdk.Services.IModuleContextMenu>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<WelcomeEula>()
+							.As<IWelcomeEula>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<SuiteDisplayNameProvider>()
+							.As<ISuiteDisplayNameProvider>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<SuiteFeatureProvider>()
+							.As<ISuiteFeatureProvider>()
+							.SingleInstance();
+
+			// Service exceptions get their messages from the registered parser once the container
+			// is built.
+			containerBuilder.RegisterType<ServiceErrorParser>()
+							.As<IServiceErrorParser>()
+							.SingleInstance();
+			containerBuilder.RegisterBuildCallback(
+								scope => HostServiceExceptionHelper.ServiceErrorParser =
+											 scope.Resolve<IServiceErrorParser>().GetErrorString);
+
+			containerBuilder.RegisterType<LogCollectionService>()
+							.As<ILogCollection>()
+							.SingleInstance();
+
+			containerBuilder.RegisterType<AgentUploadService>()
+							.As<IAgentUpload>()
 							.SingleInstance();
 
 			containerBuilder.RegisterType<CustomModuleAssemblyLocator>()

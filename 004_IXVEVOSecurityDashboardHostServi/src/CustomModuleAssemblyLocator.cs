@@ -32,7 +32,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services
 			{
 				// OpenSubKey gives null for a missing key. A failure to open is logged and handled
 				// the same way, so the caller gets no results instead of an exception.
-				registryKey = Registry.LocalMachine.OpenSubKey(CustomModulePathKey);
+				registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(CustomModulePathKey);
 			}
 			catch (Exception exception)
 			{

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using IXVEVO.Honeycomb.Sdk.Win10.Logging;
 using IXVEVO.Honeycomb.Sdk.Win10.Modules.Hosts;
@@ -37,15 +38,15 @@ namespace IXVEVO.SecurityDashboard.Host.Services
 			var localized = new List<IModuleAssemblySearchResults>();
 			foreach (var search in searches)
 			{
-				// Despite the name, this keeps the file name with its leading backslash, so
-				// "C:\m\a\x.honeycomb.dll" gives "\x.honeycomb.dll". Duplicates are found by file
+				// Despite the name, this keeps the file name with its leading directory separator, so
+				// "/m/a/x.honeycomb.dll" gives "/x.honeycomb.dll". Duplicates are found by file
 				// name, compared case-sensitively.
 				var parentDirs = search.ModuleAssemblyPaths.Select(
 					x =>
 					{
 						var str = x;
 						var end = x.Length;
-						var start = x.LastIndexOf("\\", InvariantCultureIgnoreCase);
+						var start = x.LastIndexOf(Path.DirectorySeparatorChar);
 						var count = end - start;
 						return str.Substring(start, count);
 					});

@@ -36,6 +36,9 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Registry
                 case KeyPath.UploadProgressPath:
                     return NeoRootPath + @"\Components\UserInterface\UploadProgress";
 
+                case KeyPath.CurrentUserSoftwareSystemController:
+                    return @"HKEY_CURRENT_USER\SOFTWARE\IXVEVO\System Controller";
+
                 default:
                     throw new InvalidCastException($"Unsupported Key Path: {keyPath}");
             }
@@ -47,6 +50,10 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Registry
             {
                 case UserKeyPath.HcsmTestingUserPath:
                     return @"HKEY_CURRENT_USER\SOFTWARE\IXVEVO\IXVEVO Client Security Manager";
+                case UserKeyPath.Neo:
+                    return @"HKEY_CURRENT_USER\SOFTWARE\IXVEVO\Security Update Service";
+                case UserKeyPath.SupportAssistantKey:
+                    return @"HKEY_CURRENT_USER\SOFTWARE\IXVEVO\Support Assistant";
                 default:
                     throw new InvalidCastException($"Unsupported User Key Path: {userKeyPath}");
             }
