@@ -15,6 +15,7 @@ using IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.LogCollection;
 using System.Threading.Tasks;
 using IXVEVO.Honeycomb.Sdk.Win10.Services.DigitalSignature;
 using IXVEVO.SecurityDashboard.Sdk.Services;
+using IXVEVO.SecurityDashboard.Host.Messaging;
 using Microsoft.Extensions.Hosting;
 
 namespace IXVEVO.SecurityDashboard.ElevatedProcess
@@ -61,11 +62,12 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
             var taskCompletionSource = new TaskCompletionSource<bool>();
             _ = Task.Run(() =>
             {
-                using var namedPipeClient = new NamedPipeClient( "HP.SecurityDashboard.SecurityPipe" );
+                using var namedPipeClient = new NamedPipeClient( $"{PipeOptions.SystemInterfacePipeName}.{Environment.ProcessId}" );
+
+                namedPipeClient.Connect();
 
                 ValidateNamedPipeClient( namedPipeClient );
 
-                namedPipeClient.Connect();
                 _hostLogger.Information( "named pipe connected" );
                 var RegistryMessageReceiver = namedPipeClient.RegisterMessageReceiver( _registryMessageHandler );
                 var UefiMessageReceiver = namedPipeClient.RegisterMessageReceiver( _uefiMessageHandler );

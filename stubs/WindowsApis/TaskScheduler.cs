@@ -1,0 +1,479 @@
+// Stand-in for the Windows Task Scheduler as the TaskScheduler package presents it (Microsoft.Win32.TaskScheduler):
+// folders and tasks with weekly triggers, exec actions and an enabled flag, kept in tasks.json in the stand-in folder.
+// Nothing runs the tasks. Folder and task names compare case-insensitively; paths start with \ (the root folder).
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using WindowsApis;
+
+namespace Microsoft.Win32.TaskScheduler
+{
+    /// <summary>
+    /// The days of the week a weekly trigger fires on.
+    /// </summary>
+    [System.Flags]
+    public enum DaysOfTheWeek : short
+    {
+        /// <summary>Sunday.</summary>
+        Sunday = 0x1,
+
+        /// <summary>Monday.</summary>
+        Monday = 0x2,
+
+        /// <summary>Tuesday.</summary>
+        Tuesday = 0x4,
+
+        /// <summary>Wednesday.</summary>
+        Wednesday = 0x8,
+
+        /// <summary>Thursday.</summary>
+        Thursday = 0x10,
+
+        /// <summary>Friday.</summary>
+        Friday = 0x20,
+
+        /// <summary>Saturday.</summary>
+        Saturday = 0x40,
+
+        /// <summary>Every day.</summary>
+        AllDays = 0x7F,
+    }
+
+    /// <summary>
+    /// A connection to the Task Scheduler.
+    /// </summary>
+    public sealed class TaskService : System.IDisposable
+    {
+        /// <summary>
+        /// The root folder, <c>\</c>.
+        /// </summary>
+        public TaskFolder RootFolder => new TaskFolder("\\");
+
+        /// <summary>
+        /// A folder by its path (e.g. <c>\Vendor\Product</c>); null when it does not exist.
+        /// </summary>
+        public TaskFolder GetFolder(string folderName)
+        {
+            var path = TaskStore.Use(false, store => TaskStore.FindFolder(store, TaskStore.Normalize(folderName)));
+            return path == null ? null : new TaskFolder(path);
+        }
+
+        /// <summary>
+        /// A registered task by its path (e.g. <c>\Vendor\Task</c>); null when it does not exist.
+        /// </summary>
+        public Task GetTask(string taskPath)
+        {
+            var path = TaskStore.Normalize(taskPath);
+            path = TaskStore.Use(false, store => store.Tasks.Keys.FirstOrDefault(task => task.Equals(path, System.StringComparison.OrdinalIgnoreCase)));
+            return path == null ? null : new Task(path);
+        }
+
+        /// <summary>
+        /// A new, empty task definition to register.
+        /// </summary>
+        public TaskDefinition NewTask() => new TaskDefinition();
+
+        /// <summary>
+        /// Closes the connection; the stand-in keeps nothing open between operations.
+        /// </summary>
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>
+    /// A folder of tasks.
+    /// </summary>
+    public sealed class TaskFolder : System.IDisposable
+    {
+        internal TaskFolder(string path)
+        {
+            Path = path;
+        }
+
+        /// <summary>The folder's name; <c>\</c> for the root.</summary>
+        public string Name => Path == "\\" ? Path : Path.Substring(Path.LastIndexOf('\\') + 1);
+
+        /// <summary>The folder's path.</summary>
+        public string Path { get; }
+
+        /// <summary>The folders directly in this one.</summary>
+        public TaskFolderCollection SubFolders =>
+            new TaskFolderCollection(TaskStore.Use(false, store => store.Folders
+                .Where(folder => TaskStore.Parent(folder).Equals(Path, System.StringComparison.OrdinalIgnoreCase))
+                .Select(folder => new TaskFolder(folder))
+                .ToList()));
+
+        /// <summary>The tasks registered in this folder.</summary>
+        public TaskCollection Tasks =>
+            new TaskCollection(TaskStore.Use(false, store => store.Tasks.Keys
+                .Where(task => TaskStore.Parent(task).Equals(Path, System.StringComparison.OrdinalIgnoreCase))
+                .Select(task => new Task(task))
+                .ToList()));
+
+        /// <summary>
+        /// Creates a folder (and the folders on its path) below this one, or at the path given when it starts with <c>\</c>.
+        /// </summary>
+        /// <param name="subFolderName">The folder's name or path.</param>
+        /// <param name="sddlForm">The folder's security descriptor; this machine keeps no ACLs, so it is not applied.</param>
+        /// <param name="exceptionOnExists">Whether an existing folder is an error.</param>
+        /// <exception cref="COMException">The folder exists and <paramref name="exceptionOnExists"/> is set.</exception>
+        public TaskFolder CreateFolder(string subFolderName, string sddlForm = null, bool exceptionOnExists = true)
+        {
+            var path = TaskStore.Normalize(subFolderName.StartsWith('\\') ? subFolderName : Path + "\\" + subFolderName);
+            var existing = TaskStore.Use(true, store =>
+            {
+                var found = TaskStore.FindFolder(store, path);
+                for (var folder = path; found == null && folder != "\\"; folder = TaskStore.Parent(folder))
+                {
+                    if (TaskStore.FindFolder(store, folder) == null)
+                    {
+                        store.Folders.Add(folder);
+                    }
+                }
+
+                return found;
+            });
+            if (existing != null && exceptionOnExists)
+            {
+                throw new COMException("Cannot create a file when that file already exists.", unchecked((int)0x800700B7));
+            }
+
+            return new TaskFolder(existing ?? path);
+        }
+
+        /// <summary>
+        /// Registers <paramref name="definition"/> as the task <paramref name="path"/> in this folder, replacing a task of
+        /// that name.
+        /// </summary>
+        public Task RegisterTaskDefinition(string path, TaskDefinition definition)
+        {
+            System.ArgumentNullException.ThrowIfNull(definition);
+            var taskPath = TaskStore.Normalize(Path + "\\" + path);
+            var record = definition.ToRecord();
+            TaskStore.Use(true, store => store.Tasks[taskPath] = record);
+            return new Task(taskPath);
+        }
+
+        /// <summary>
+        /// Deletes the task <paramref name="name"/> from this folder.
+        /// </summary>
+        /// <exception cref="FileNotFoundException">The task does not exist and <paramref name="exceptionOnNotExists"/> is set.</exception>
+        public void DeleteTask(string name, bool exceptionOnNotExists = true)
+        {
+            var taskPath = TaskStore.Normalize(Path + "\\" + name);
+            if (!TaskStore.Use(true, store => store.Tasks.Remove(taskPath)) && exceptionOnNotExists)
+            {
+                throw new FileNotFoundException("The system cannot find the file specified.", taskPath);
+            }
+        }
+
+        /// <summary>
+        /// Releases the folder; the stand-in keeps nothing open between operations.
+        /// </summary>
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>
+    /// Folders, as listed when asked.
+    /// </summary>
+    public sealed class TaskFolderCollection : ReadOnlyCollection<TaskFolder>
+    {
+        internal TaskFolderCollection(IList<TaskFolder> folders)
+            : base(folders)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Registered tasks, as listed when asked.
+    /// </summary>
+    public sealed class TaskCollection : ReadOnlyCollection<Task>
+    {
+        internal TaskCollection(IList<Task> tasks)
+            : base(tasks)
+        {
+        }
+
+        /// <summary>
+        /// The task named <paramref name="name"/>; null when there is none.
+        /// </summary>
+        public Task this[string name] => this.FirstOrDefault(task => task.Name.Equals(name, System.StringComparison.OrdinalIgnoreCase));
+    }
+
+    /// <summary>
+    /// A registered task.
+    /// </summary>
+    public sealed class Task
+    {
+        internal Task(string path)
+        {
+            Path = path;
+        }
+
+        /// <summary>The task's name.</summary>
+        public string Name => Path.Substring(Path.LastIndexOf('\\') + 1);
+
+        /// <summary>The task's path, its folder's path and its name.</summary>
+        public string Path { get; }
+
+        /// <summary>
+        /// Whether the task is enabled; setting it saves the task at once.
+        /// </summary>
+        /// <exception cref="FileNotFoundException">The task has been deleted.</exception>
+        public bool Enabled
+        {
+            get => Record(false, record => record.Enabled);
+            set => Record(true, record => record.Enabled = value);
+        }
+
+        /// <summary>
+        /// The task's definition as registered.
+        /// </summary>
+        /// <exception cref="FileNotFoundException">The task has been deleted.</exception>
+        public TaskDefinition Definition => Record(false, TaskDefinition.FromRecord);
+
+        private TResult Record<TResult>(bool write, System.Func<TaskRecord, TResult> action) =>
+            TaskStore.Use(write, store => store.Tasks.TryGetValue(Path, out var record)
+                ? action(record)
+                : throw new FileNotFoundException("The system cannot find the file specified.", Path));
+    }
+
+    /// <summary>
+    /// What a task does and when.
+    /// </summary>
+    public sealed class TaskDefinition
+    {
+        internal TaskDefinition()
+        {
+        }
+
+        /// <summary>When the task runs.</summary>
+        public TriggerCollection Triggers { get; } = new TriggerCollection();
+
+        /// <summary>What the task runs.</summary>
+        public ActionCollection Actions { get; } = new ActionCollection();
+
+        /// <summary>The task's settings.</summary>
+        public TaskSettings Settings { get; } = new TaskSettings();
+
+        internal static TaskDefinition FromRecord(TaskRecord record)
+        {
+            var definition = new TaskDefinition();
+            definition.Settings.Enabled = record.Enabled;
+            record.Triggers.ForEach(trigger => definition.Triggers.Add(new WeeklyTrigger(trigger.DaysOfWeek, trigger.WeeksInterval) { StartBoundary = trigger.StartBoundary }));
+            record.Actions.ForEach(action => definition.Actions.Add(new ExecAction(action.Path, action.Arguments, action.WorkingDirectory)));
+            return definition;
+        }
+
+        internal TaskRecord ToRecord() => new TaskRecord
+        {
+            Enabled = Settings.Enabled,
+            Triggers = Triggers.Cast<WeeklyTrigger>()
+                .Select(trigger => new TriggerRecord { StartBoundary = trigger.StartBoundary, DaysOfWeek = trigger.DaysOfWeek, WeeksInterval = trigger.WeeksInterval })
+                .ToList(),
+            Actions = Actions.Cast<ExecAction>()
+                .Select(action => new ActionRecord { Path = action.Path, Arguments = action.Arguments, WorkingDirectory = action.WorkingDirectory })
+                .ToList(),
+        };
+    }
+
+    /// <summary>
+    /// A task's settings.
+    /// </summary>
+    public sealed class TaskSettings
+    {
+        internal TaskSettings()
+        {
+        }
+
+        /// <summary>Whether the task is enabled; true for a new task.</summary>
+        public bool Enabled { get; set; } = true;
+    }
+
+    /// <summary>
+    /// When a task runs.
+    /// </summary>
+    public abstract class Trigger
+    {
+        internal Trigger()
+        {
+        }
+
+        /// <summary>The first time the trigger fires; its time of day is the time it fires at.</summary>
+        public System.DateTime StartBoundary { get; set; }
+    }
+
+    /// <summary>
+    /// Fires on some days of the week, every few weeks.
+    /// </summary>
+    public sealed class WeeklyTrigger : Trigger
+    {
+        /// <summary>
+        /// Creates a trigger for <paramref name="daysOfWeek"/>, every <paramref name="weeksInterval"/> weeks.
+        /// </summary>
+        public WeeklyTrigger(DaysOfTheWeek daysOfWeek = DaysOfTheWeek.Sunday, short weeksInterval = 1)
+        {
+            DaysOfWeek = daysOfWeek;
+            WeeksInterval = weeksInterval;
+        }
+
+        /// <summary>The days the trigger fires on.</summary>
+        public DaysOfTheWeek DaysOfWeek { get; set; }
+
+        /// <summary>The number of weeks between the weeks it fires in.</summary>
+        public short WeeksInterval { get; set; }
+    }
+
+    /// <summary>
+    /// What a task runs.
+    /// </summary>
+    public abstract class Action
+    {
+        internal Action()
+        {
+        }
+    }
+
+    /// <summary>
+    /// Runs a program.
+    /// </summary>
+    public sealed class ExecAction : Action
+    {
+        /// <summary>
+        /// Creates an action that runs <paramref name="path"/> with <paramref name="arguments"/> in <paramref name="workingDirectory"/>.
+        /// </summary>
+        public ExecAction(string path, string arguments, string workingDirectory)
+        {
+            Path = path;
+            Arguments = arguments;
+            WorkingDirectory = workingDirectory;
+        }
+
+        /// <summary>The program's path.</summary>
+        public string Path { get; set; }
+
+        /// <summary>The program's arguments.</summary>
+        public string Arguments { get; set; }
+
+        /// <summary>The folder the program starts in.</summary>
+        public string WorkingDirectory { get; set; }
+    }
+
+    /// <summary>
+    /// A task definition's triggers.
+    /// </summary>
+    public sealed class TriggerCollection : IEnumerable<Trigger>
+    {
+        private readonly List<Trigger> _triggers = new List<Trigger>();
+
+        internal TriggerCollection()
+        {
+        }
+
+        /// <summary>The number of triggers.</summary>
+        public int Count => _triggers.Count;
+
+        /// <summary>
+        /// Adds a trigger and returns it.
+        /// </summary>
+        public TTrigger Add<TTrigger>(TTrigger unboundTrigger)
+            where TTrigger : Trigger
+        {
+            _triggers.Add(unboundTrigger ?? throw new System.ArgumentNullException(nameof(unboundTrigger)));
+            return unboundTrigger;
+        }
+
+        /// <inheritdoc />
+        public IEnumerator<Trigger> GetEnumerator() => _triggers.GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>
+    /// A task definition's actions.
+    /// </summary>
+    public sealed class ActionCollection : IEnumerable<Action>
+    {
+        private readonly List<Action> _actions = new List<Action>();
+
+        internal ActionCollection()
+        {
+        }
+
+        /// <summary>The number of actions.</summary>
+        public int Count => _actions.Count;
+
+        /// <summary>
+        /// Adds an action and returns it.
+        /// </summary>
+        public TAction Add<TAction>(TAction action)
+            where TAction : Action
+        {
+            _actions.Add(action ?? throw new System.ArgumentNullException(nameof(action)));
+            return action;
+        }
+
+        /// <inheritdoc />
+        public IEnumerator<Action> GetEnumerator() => _actions.GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>A stored task.</summary>
+    internal sealed class TaskRecord
+    {
+        public bool Enabled { get; set; } = true;
+
+        public List<TriggerRecord> Triggers { get; set; } = new List<TriggerRecord>();
+
+        public List<ActionRecord> Actions { get; set; } = new List<ActionRecord>();
+    }
+
+    /// <summary>A stored weekly trigger.</summary>
+    internal sealed class TriggerRecord
+    {
+        public System.DateTime StartBoundary { get; set; }
+
+        public DaysOfTheWeek DaysOfWeek { get; set; }
+
+        public short WeeksInterval { get; set; }
+    }
+
+    /// <summary>A stored exec action.</summary>
+    internal sealed class ActionRecord
+    {
+        public string Path { get; set; }
+
+        public string Arguments { get; set; }
+
+        public string WorkingDirectory { get; set; }
+    }
+
+    /// <summary>
+    /// tasks.json: the folders below the root and the tasks by path.
+    /// </summary>
+    internal sealed class TaskStore
+    {
+        public List<string> Folders { get; set; } = new List<string>();
+
+        public NameMap<TaskRecord> Tasks { get; set; } = new NameMap<TaskRecord>();
+
+        public static TResult Use<TResult>(bool write, System.Func<TaskStore, TResult> action) =>
+            StateFile.Use("tasks.json", () => new TaskStore(), write, action);
+
+        // The folder's path as stored, or null when it does not exist.
+        public static string FindFolder(TaskStore store, string path) =>
+            path == "\\" ? path : store.Folders.FirstOrDefault(folder => folder.Equals(path, System.StringComparison.OrdinalIgnoreCase));
+
+        // A path with one leading \ and no empty parts; \ alone is the root.
+        public static string Normalize(string path) =>
+            "\\" + string.Join("\\", (path ?? string.Empty).Split('\\', System.StringSplitOptions.RemoveEmptyEntries));
+
+        public static string Parent(string path) => Normalize(path.Substring(0, path.LastIndexOf('\\')));
+    }
+}
