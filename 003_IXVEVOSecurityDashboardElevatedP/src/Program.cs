@@ -40,7 +40,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
         {
             Log.Logger = new LoggerConfiguration()
                 .MinimumLevel.Debug()
-                .WriteTo.Console()
+                .WriteTo.Console(Serilog.Events.LogEventLevel.Information)
                 .WriteTo.File(Path.Combine(LogFolders.Logs, "SystemInterface-.log"), rollingInterval: RollingInterval.Day, shared: true)
                 .CreateLogger();
 
