@@ -285,8 +285,8 @@ namespace Microsoft.Win32
             {
                 object data = kind switch
                 {
-                    RegistryValueKind.DWord => value is uint number ? unchecked((int)number) : Convert.ToInt32(value, CultureInfo.InvariantCulture),
-                    RegistryValueKind.QWord => value is ulong number ? unchecked((long)number) : Convert.ToInt64(value, CultureInfo.InvariantCulture),
+                    RegistryValueKind.DWord => Convert.ToInt32(value, CultureInfo.InvariantCulture),
+                    RegistryValueKind.QWord => Convert.ToInt64(value, CultureInfo.InvariantCulture),
                     RegistryValueKind.String or RegistryValueKind.ExpandString => Convert.ToString(value, CultureInfo.InvariantCulture),
                     RegistryValueKind.MultiString when ((string[])value).Contains(null) => throw new ArgumentException("A string array holds null."),
                     RegistryValueKind.MultiString => (string[])value,
