@@ -30,9 +30,15 @@ namespace UploadAgent
 
         private static void HandleRequests(long maxBytes)
         {
-            using var requests = Registry.LocalMachine.CreateSubKey(UploadKey);
+            using var requests = Registry.LocalMachine.OpenSubKey(UploadKey, true);
+            var names = requests?.GetValueNames() ?? Array.Empty<string>();
+            if (names.Length == 0)
+            {
+                return;
+            }
+
             using var progress = Registry.LocalMachine.CreateSubKey(ProgressKey);
-            foreach (var name in requests.GetValueNames())
+            foreach (var name in names)
             {
                 var path = ReadPath(requests.GetValue(name) as string);
                 var outcome = path == null || !File.Exists(path) ? "{\"status\":3,\"reason\":1}"
