@@ -11,17 +11,8 @@ namespace System.Security.Principal
     /// </summary>
     public enum WellKnownSidType
     {
-        /// <summary>Everyone, S-1-1-0.</summary>
-        WorldSid = 1,
-
         /// <summary>The creator owner, S-1-3-0.</summary>
         CreatorOwnerSid = 3,
-
-        /// <summary>The local system account, S-1-5-18.</summary>
-        LocalSystemSid = 22,
-
-        /// <summary>The built-in administrators group, S-1-5-32-544.</summary>
-        BuiltinAdministratorsSid = 26,
     }
 
     /// <summary>
@@ -32,11 +23,6 @@ namespace System.Security.Principal
         internal IdentityReference()
         {
         }
-
-        /// <summary>
-        /// The identity in its string form.
-        /// </summary>
-        public abstract string Value { get; }
 
         /// <summary>
         /// Whether two identities are the same.
@@ -59,9 +45,6 @@ namespace System.Security.Principal
 
         /// <inheritdoc />
         public abstract override int GetHashCode();
-
-        /// <inheritdoc />
-        public abstract override string ToString();
     }
 
     /// <summary>
@@ -92,17 +75,16 @@ namespace System.Security.Principal
         public SecurityIdentifier(WellKnownSidType sidType, SecurityIdentifier domainSid)
             : this(sidType switch
             {
-                WellKnownSidType.WorldSid => "S-1-1-0",
                 WellKnownSidType.CreatorOwnerSid => "S-1-3-0",
-                WellKnownSidType.LocalSystemSid => "S-1-5-18",
-                WellKnownSidType.BuiltinAdministratorsSid => "S-1-5-32-544",
                 _ => throw new ArgumentException($"The well-known SID type {sidType} is not known.", nameof(sidType)),
             })
         {
         }
 
-        /// <inheritdoc />
-        public override string Value { get; }
+        /// <summary>
+        /// The SID in its string form.
+        /// </summary>
+        public string Value { get; }
 
         /// <inheritdoc />
         public override IdentityReference Translate(Type targetType) =>
@@ -115,9 +97,6 @@ namespace System.Security.Principal
 
         /// <inheritdoc />
         public override int GetHashCode() => Value.GetHashCode(StringComparison.Ordinal);
-
-        /// <inheritdoc />
-        public override string ToString() => Value;
     }
 
     /// <summary>
@@ -125,11 +104,10 @@ namespace System.Security.Principal
     /// </summary>
     public sealed class WindowsIdentity : IDisposable
     {
-        private WindowsIdentity(SecurityIdentifier user, string name)
+        private WindowsIdentity(SecurityIdentifier user)
         {
             User = user;
             Owner = user;
-            Name = name;
         }
 
         /// <summary>
@@ -143,17 +121,10 @@ namespace System.Security.Principal
         public SecurityIdentifier Owner { get; }
 
         /// <summary>
-        /// The account name as <c>MACHINE\user</c>.
-        /// </summary>
-        public string Name { get; }
-
-        /// <summary>
         /// The identity of the Unix user the process runs as.
         /// </summary>
         public static WindowsIdentity GetCurrent() =>
-            new WindowsIdentity(
-                new SecurityIdentifier("S-1-5-21-1000-1000-1000-" + GetUserId()),
-                Environment.MachineName + "\\" + Environment.UserName);
+            new WindowsIdentity(new SecurityIdentifier("S-1-5-21-1000-1000-1000-" + GetUserId()));
 
         /// <summary>
         /// Releases the identity; it holds no token here, so nothing is left open.

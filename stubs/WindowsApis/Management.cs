@@ -40,17 +40,13 @@ namespace System.Management
         /// </summary>
         public ManagementPath(string path)
         {
-            Path = path ?? throw new ArgumentNullException(nameof(path));
+            ArgumentNullException.ThrowIfNull(path);
             var separator = path.LastIndexOf(':');
             ClassName = path.Substring(separator + 1);
             NamespacePath = separator < 0 ? null : WmiRepository.LocalNamespace(path.Substring(0, separator));
         }
 
-        /// <summary>The path as given.</summary>
-        public string Path { get; }
-
-        /// <summary>The class the path names.</summary>
-        public string ClassName { get; }
+        internal string ClassName { get; }
 
         internal string NamespacePath { get; }
     }
@@ -75,8 +71,7 @@ namespace System.Management
             QueryString = query;
         }
 
-        /// <summary>The query text.</summary>
-        public string QueryString { get; }
+        internal string QueryString { get; }
     }
 
     /// <summary>
@@ -120,10 +115,7 @@ namespace System.Management
     /// </summary>
     public class ManagementException : ExternalException
     {
-        /// <summary>
-        /// Creates the error with its message.
-        /// </summary>
-        public ManagementException(string message)
+        internal ManagementException(string message)
             : base(message)
         {
         }
@@ -183,8 +175,8 @@ namespace System.Management
         internal NameMap<CimProperty> Properties { get; }
 
         /// <summary>
-        /// A property's value, typed by its CIM type (uint8 is <see cref="byte"/>, uint32 <see cref="uint"/>,
-        /// uint8[] <see cref="byte"/>[], datetime a DMTF string, ...); a set value is converted to that type.
+        /// A property's value, typed by its CIM type (uint8 is <see cref="byte"/>, uint32 <see cref="uint"/>, uint8[]
+        /// <see cref="byte"/>[], string and datetime (a DMTF date) <see cref="string"/>); a set value is converted to that type.
         /// </summary>
         /// <exception cref="ManagementException">The object has no such property, or the value does not convert.</exception>
         public object this[string propertyName]
@@ -219,7 +211,7 @@ namespace System.Management
     }
 
     /// <summary>
-    /// A WMI class, which makes new instances and lists its instances.
+    /// A WMI class, which makes new instances.
     /// </summary>
     public class ManagementClass : ManagementObject
     {
@@ -236,12 +228,6 @@ namespace System.Management
         /// </summary>
         /// <exception cref="ManagementException">The class does not exist.</exception>
         public ManagementObject CreateInstance() => WmiRepository.CreateInstance(NamespacePath, ClassName);
-
-        /// <summary>
-        /// The class's instances.
-        /// </summary>
-        /// <exception cref="ManagementException">The class does not exist.</exception>
-        public ManagementObjectCollection GetInstances() => new ManagementObjectCollection(WmiRepository.GetInstances(NamespacePath, ClassName));
     }
 
     /// <summary>
@@ -333,19 +319,11 @@ namespace System.Management
             _ => null,
         };
 
+        // The CIM types the repository's classes declare.
         private static Type ClrType(string cimType) => cimType.ToLowerInvariant() switch
         {
             "uint8" => typeof(byte),
-            "sint8" => typeof(sbyte),
-            "uint16" => typeof(ushort),
-            "sint16" => typeof(short),
             "uint32" => typeof(uint),
-            "sint32" => typeof(int),
-            "uint64" => typeof(ulong),
-            "sint64" => typeof(long),
-            "real32" => typeof(float),
-            "real64" => typeof(double),
-            "boolean" => typeof(bool),
             "string" or "datetime" => typeof(string),
             var array when array.EndsWith("[]", StringComparison.Ordinal) => ClrType(array.Substring(0, array.Length - 2)).MakeArrayType(),
             _ => throw new ManagementException($"The CIM type {cimType} is not known."),

@@ -2,9 +2,7 @@
 // the stand-in folder, read and written under an exclusive lock by every operation. Key and value names compare
 // case-insensitively; values keep their kind.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using WindowsApis;
@@ -16,17 +14,11 @@ namespace Microsoft.Win32
     /// </summary>
     public enum RegistryValueKind
     {
-        /// <summary>No data type (REG_NONE); reads back as a byte array.</summary>
-        None = -1,
-
         /// <summary>Not given: the kind is taken from the value's type.</summary>
         Unknown = 0,
 
         /// <summary>A string (REG_SZ).</summary>
         String = 1,
-
-        /// <summary>A string with environment variables, expanded on reading (REG_EXPAND_SZ).</summary>
-        ExpandString = 2,
 
         /// <summary>Binary data (REG_BINARY).</summary>
         Binary = 3,
@@ -142,29 +134,10 @@ namespace Microsoft.Win32
         }
 
         /// <summary>
-        /// The kind of a value.
-        /// </summary>
-        /// <exception cref="IOException">The value does not exist.</exception>
-        public RegistryValueKind GetValueKind(string name) =>
-            Use(false, keys => keys.TryGetValue(Name, out var values) && values.TryGetValue(name ?? string.Empty, out var value)
-                ? value.Kind
-                : throw new IOException("The specified registry value does not exist."));
-
-        /// <summary>
         /// The names of the key's values.
         /// </summary>
         public string[] GetValueNames() =>
             Use(false, keys => keys.TryGetValue(Name, out var values) ? values.Keys.ToArray() : Array.Empty<string>());
-
-        /// <summary>
-        /// The names of the key's direct sub keys.
-        /// </summary>
-        public string[] GetSubKeyNames() =>
-            Use(false, keys => keys.Keys
-                .Where(key => key.StartsWith(Name + "\\", StringComparison.OrdinalIgnoreCase))
-                .Select(key => key.Substring(Name.Length + 1).Split('\\')[0])
-                .Distinct(StringComparer.OrdinalIgnoreCase)
-                .ToArray());
 
         /// <summary>
         /// Deletes a value.
@@ -177,31 +150,6 @@ namespace Microsoft.Win32
             if (!deleted && throwOnMissingValue)
             {
                 throw new ArgumentException("No value exists with that name.", nameof(name));
-            }
-        }
-
-        /// <summary>
-        /// Deletes a sub key with all its sub keys and values.
-        /// </summary>
-        /// <exception cref="ArgumentException">The sub key does not exist and <paramref name="throwOnMissingSubKey"/> is set.</exception>
-        public void DeleteSubKeyTree(string subkey, bool throwOnMissingSubKey)
-        {
-            EnsureWritable();
-            var path = SubKeyPath(subkey);
-            if (_isHive && path == Name)
-            {
-                throw new ArgumentException("Cannot delete a registry hive's subtree.", nameof(subkey));
-            }
-
-            var deleted = Use(true, keys =>
-            {
-                var tree = keys.Keys.Where(key => IsInTree(key, path)).ToList();
-                tree.ForEach(key => keys.Remove(key));
-                return tree.Count > 0;
-            });
-            if (!deleted && throwOnMissingSubKey)
-            {
-                throw new ArgumentException("Cannot delete a subkey tree because the subkey does not exist.", nameof(subkey));
             }
         }
 
@@ -287,10 +235,10 @@ namespace Microsoft.Win32
                 {
                     RegistryValueKind.DWord => Convert.ToInt32(value, CultureInfo.InvariantCulture),
                     RegistryValueKind.QWord => Convert.ToInt64(value, CultureInfo.InvariantCulture),
-                    RegistryValueKind.String or RegistryValueKind.ExpandString => Convert.ToString(value, CultureInfo.InvariantCulture),
+                    RegistryValueKind.String => Convert.ToString(value, CultureInfo.InvariantCulture),
                     RegistryValueKind.MultiString when ((string[])value).Contains(null) => throw new ArgumentException("A string array holds null."),
                     RegistryValueKind.MultiString => (string[])value,
-                    RegistryValueKind.Binary or RegistryValueKind.None => (byte[])value,
+                    RegistryValueKind.Binary => (byte[])value,
                     _ => throw new ArgumentException($"The registry value kind {kind} is not valid."),
                 };
                 return new RegistryValueData { Kind = kind, Data = JsonSerializer.SerializeToElement(data) };
@@ -311,7 +259,6 @@ namespace Microsoft.Win32
             RegistryValueKind.DWord => Data.GetInt32(),
             RegistryValueKind.QWord => Data.GetInt64(),
             RegistryValueKind.String => Data.GetString(),
-            RegistryValueKind.ExpandString => Environment.ExpandEnvironmentVariables(Data.GetString() ?? string.Empty),
             RegistryValueKind.MultiString => Data.Deserialize<string[]>(),
             _ => Data.GetBytesFromBase64(),
         };

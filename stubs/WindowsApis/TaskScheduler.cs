@@ -2,7 +2,6 @@
 // folders and tasks with weekly triggers, exec actions and an enabled flag, kept in tasks.json in the stand-in folder.
 // Nothing runs the tasks. Folder and task names compare case-insensitively; paths start with \ (the root folder).
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -36,9 +35,6 @@ namespace Microsoft.Win32.TaskScheduler
 
         /// <summary>Saturday.</summary>
         Saturday = 0x40,
-
-        /// <summary>Every day.</summary>
-        AllDays = 0x7F,
     }
 
     /// <summary>
@@ -86,41 +82,22 @@ namespace Microsoft.Win32.TaskScheduler
     /// <summary>
     /// A folder of tasks.
     /// </summary>
-    public sealed class TaskFolder : System.IDisposable
+    public sealed class TaskFolder
     {
         internal TaskFolder(string path)
         {
             Path = path;
         }
 
-        /// <summary>The folder's name; <c>\</c> for the root.</summary>
-        public string Name => Path == "\\" ? Path : Path.Substring(Path.LastIndexOf('\\') + 1);
-
         /// <summary>The folder's path.</summary>
         public string Path { get; }
-
-        /// <summary>The folders directly in this one.</summary>
-        public TaskFolderCollection SubFolders =>
-            new TaskFolderCollection(TaskStore.Use(false, store => store.Folders
-                .Where(folder => TaskStore.Parent(folder).Equals(Path, System.StringComparison.OrdinalIgnoreCase))
-                .Select(folder => new TaskFolder(folder))
-                .ToList()));
-
-        /// <summary>The tasks registered in this folder.</summary>
-        public TaskCollection Tasks =>
-            new TaskCollection(TaskStore.Use(false, store => store.Tasks.Keys
-                .Where(task => TaskStore.Parent(task).Equals(Path, System.StringComparison.OrdinalIgnoreCase))
-                .Select(task => new Task(task))
-                .ToList()));
 
         /// <summary>
         /// Creates a folder (and the folders on its path) below this one, or at the path given when it starts with <c>\</c>.
         /// </summary>
         /// <param name="subFolderName">The folder's name or path.</param>
-        /// <param name="sddlForm">The folder's security descriptor; this machine keeps no ACLs, so it is not applied.</param>
-        /// <param name="exceptionOnExists">Whether an existing folder is an error.</param>
-        /// <exception cref="COMException">The folder exists and <paramref name="exceptionOnExists"/> is set.</exception>
-        public TaskFolder CreateFolder(string subFolderName, string sddlForm = null, bool exceptionOnExists = true)
+        /// <exception cref="COMException">The folder exists.</exception>
+        public TaskFolder CreateFolder(string subFolderName)
         {
             var path = TaskStore.Normalize(subFolderName.StartsWith('\\') ? subFolderName : Path + "\\" + subFolderName);
             var existing = TaskStore.Use(true, store =>
@@ -136,12 +113,12 @@ namespace Microsoft.Win32.TaskScheduler
 
                 return found;
             });
-            if (existing != null && exceptionOnExists)
+            if (existing != null)
             {
                 throw new COMException("Cannot create a file when that file already exists.", unchecked((int)0x800700B7));
             }
 
-            return new TaskFolder(existing ?? path);
+            return new TaskFolder(path);
         }
 
         /// <summary>
@@ -161,7 +138,7 @@ namespace Microsoft.Win32.TaskScheduler
         /// Deletes the task <paramref name="name"/> from this folder.
         /// </summary>
         /// <exception cref="FileNotFoundException">The task does not exist and <paramref name="exceptionOnNotExists"/> is set.</exception>
-        public void DeleteTask(string name, bool exceptionOnNotExists = true)
+        public void DeleteTask(string name, bool exceptionOnNotExists)
         {
             var taskPath = TaskStore.Normalize(Path + "\\" + name);
             if (!TaskStore.Use(true, store => store.Tasks.Remove(taskPath)) && exceptionOnNotExists)
@@ -169,40 +146,6 @@ namespace Microsoft.Win32.TaskScheduler
                 throw new FileNotFoundException("The system cannot find the file specified.", taskPath);
             }
         }
-
-        /// <summary>
-        /// Releases the folder; the stand-in keeps nothing open between operations.
-        /// </summary>
-        public void Dispose()
-        {
-        }
-    }
-
-    /// <summary>
-    /// Folders, as listed when asked.
-    /// </summary>
-    public sealed class TaskFolderCollection : ReadOnlyCollection<TaskFolder>
-    {
-        internal TaskFolderCollection(IList<TaskFolder> folders)
-            : base(folders)
-        {
-        }
-    }
-
-    /// <summary>
-    /// Registered tasks, as listed when asked.
-    /// </summary>
-    public sealed class TaskCollection : ReadOnlyCollection<Task>
-    {
-        internal TaskCollection(IList<Task> tasks)
-            : base(tasks)
-        {
-        }
-
-        /// <summary>
-        /// The task named <paramref name="name"/>; null when there is none.
-        /// </summary>
-        public Task this[string name] => this.FirstOrDefault(task => task.Name.Equals(name, System.StringComparison.OrdinalIgnoreCase));
     }
 
     /// <summary>
@@ -210,37 +153,30 @@ namespace Microsoft.Win32.TaskScheduler
     /// </summary>
     public sealed class Task
     {
+        // The task's path, its folder's path and its name.
+        private readonly string _path;
+
         internal Task(string path)
         {
-            Path = path;
+            _path = path;
         }
-
-        /// <summary>The task's name.</summary>
-        public string Name => Path.Substring(Path.LastIndexOf('\\') + 1);
-
-        /// <summary>The task's path, its folder's path and its name.</summary>
-        public string Path { get; }
 
         /// <summary>
-        /// Whether the task is enabled; setting it saves the task at once.
+        /// Whether the task is enabled.
         /// </summary>
         /// <exception cref="FileNotFoundException">The task has been deleted.</exception>
-        public bool Enabled
-        {
-            get => Record(false, record => record.Enabled);
-            set => Record(true, record => record.Enabled = value);
-        }
+        public bool Enabled => Record(record => record.Enabled);
 
         /// <summary>
         /// The task's definition as registered.
         /// </summary>
         /// <exception cref="FileNotFoundException">The task has been deleted.</exception>
-        public TaskDefinition Definition => Record(false, TaskDefinition.FromRecord);
+        public TaskDefinition Definition => Record(TaskDefinition.FromRecord);
 
-        private TResult Record<TResult>(bool write, System.Func<TaskRecord, TResult> action) =>
-            TaskStore.Use(write, store => store.Tasks.TryGetValue(Path, out var record)
+        private TResult Record<TResult>(System.Func<TaskRecord, TResult> action) =>
+            TaskStore.Use(false, store => store.Tasks.TryGetValue(_path, out var record)
                 ? action(record)
-                : throw new FileNotFoundException("The system cannot find the file specified.", Path));
+                : throw new FileNotFoundException("The system cannot find the file specified.", _path));
     }
 
     /// <summary>
@@ -258,91 +194,49 @@ namespace Microsoft.Win32.TaskScheduler
         /// <summary>What the task runs.</summary>
         public ActionCollection Actions { get; } = new ActionCollection();
 
-        /// <summary>The task's settings.</summary>
-        public TaskSettings Settings { get; } = new TaskSettings();
-
         internal static TaskDefinition FromRecord(TaskRecord record)
         {
             var definition = new TaskDefinition();
-            definition.Settings.Enabled = record.Enabled;
-            record.Triggers.ForEach(trigger => definition.Triggers.Add(new WeeklyTrigger(trigger.DaysOfWeek, trigger.WeeksInterval) { StartBoundary = trigger.StartBoundary }));
+            record.Triggers.ForEach(trigger => definition.Triggers.Add(new WeeklyTrigger(trigger.DaysOfWeek) { StartBoundary = trigger.StartBoundary }));
             record.Actions.ForEach(action => definition.Actions.Add(new ExecAction(action.Path, action.Arguments, action.WorkingDirectory)));
             return definition;
         }
 
         internal TaskRecord ToRecord() => new TaskRecord
         {
-            Enabled = Settings.Enabled,
-            Triggers = Triggers.Cast<WeeklyTrigger>()
-                .Select(trigger => new TriggerRecord { StartBoundary = trigger.StartBoundary, DaysOfWeek = trigger.DaysOfWeek, WeeksInterval = trigger.WeeksInterval })
+            Triggers = Triggers
+                .Select(trigger => new TriggerRecord { StartBoundary = trigger.StartBoundary, DaysOfWeek = trigger.DaysOfWeek })
                 .ToList(),
-            Actions = Actions.Cast<ExecAction>()
+            Actions = Actions
                 .Select(action => new ActionRecord { Path = action.Path, Arguments = action.Arguments, WorkingDirectory = action.WorkingDirectory })
                 .ToList(),
         };
     }
 
     /// <summary>
-    /// A task's settings.
+    /// Fires on some days of every week.
     /// </summary>
-    public sealed class TaskSettings
+    public sealed class WeeklyTrigger
     {
-        internal TaskSettings()
+        /// <summary>
+        /// Creates a trigger for <paramref name="daysOfWeek"/>.
+        /// </summary>
+        public WeeklyTrigger(DaysOfTheWeek daysOfWeek)
         {
-        }
-
-        /// <summary>Whether the task is enabled; true for a new task.</summary>
-        public bool Enabled { get; set; } = true;
-    }
-
-    /// <summary>
-    /// When a task runs.
-    /// </summary>
-    public abstract class Trigger
-    {
-        internal Trigger()
-        {
+            DaysOfWeek = daysOfWeek;
         }
 
         /// <summary>The first time the trigger fires; its time of day is the time it fires at.</summary>
         public System.DateTime StartBoundary { get; set; }
-    }
-
-    /// <summary>
-    /// Fires on some days of the week, every few weeks.
-    /// </summary>
-    public sealed class WeeklyTrigger : Trigger
-    {
-        /// <summary>
-        /// Creates a trigger for <paramref name="daysOfWeek"/>, every <paramref name="weeksInterval"/> weeks.
-        /// </summary>
-        public WeeklyTrigger(DaysOfTheWeek daysOfWeek = DaysOfTheWeek.Sunday, short weeksInterval = 1)
-        {
-            DaysOfWeek = daysOfWeek;
-            WeeksInterval = weeksInterval;
-        }
 
         /// <summary>The days the trigger fires on.</summary>
-        public DaysOfTheWeek DaysOfWeek { get; set; }
-
-        /// <summary>The number of weeks between the weeks it fires in.</summary>
-        public short WeeksInterval { get; set; }
-    }
-
-    /// <summary>
-    /// What a task runs.
-    /// </summary>
-    public abstract class Action
-    {
-        internal Action()
-        {
-        }
+        public DaysOfTheWeek DaysOfWeek { get; }
     }
 
     /// <summary>
     /// Runs a program.
     /// </summary>
-    public sealed class ExecAction : Action
+    public sealed class ExecAction
     {
         /// <summary>
         /// Creates an action that runs <paramref name="path"/> with <paramref name="arguments"/> in <paramref name="workingDirectory"/>.
@@ -354,42 +248,35 @@ namespace Microsoft.Win32.TaskScheduler
             WorkingDirectory = workingDirectory;
         }
 
-        /// <summary>The program's path.</summary>
-        public string Path { get; set; }
+        internal string Path { get; }
 
-        /// <summary>The program's arguments.</summary>
-        public string Arguments { get; set; }
+        internal string Arguments { get; }
 
-        /// <summary>The folder the program starts in.</summary>
-        public string WorkingDirectory { get; set; }
+        internal string WorkingDirectory { get; }
     }
 
     /// <summary>
     /// A task definition's triggers.
     /// </summary>
-    public sealed class TriggerCollection : IEnumerable<Trigger>
+    public sealed class TriggerCollection : IEnumerable<WeeklyTrigger>
     {
-        private readonly List<Trigger> _triggers = new List<Trigger>();
+        private readonly List<WeeklyTrigger> _triggers = new List<WeeklyTrigger>();
 
         internal TriggerCollection()
         {
         }
 
-        /// <summary>The number of triggers.</summary>
-        public int Count => _triggers.Count;
-
         /// <summary>
         /// Adds a trigger and returns it.
         /// </summary>
-        public TTrigger Add<TTrigger>(TTrigger unboundTrigger)
-            where TTrigger : Trigger
+        public WeeklyTrigger Add(WeeklyTrigger unboundTrigger)
         {
             _triggers.Add(unboundTrigger ?? throw new System.ArgumentNullException(nameof(unboundTrigger)));
             return unboundTrigger;
         }
 
         /// <inheritdoc />
-        public IEnumerator<Trigger> GetEnumerator() => _triggers.GetEnumerator();
+        public IEnumerator<WeeklyTrigger> GetEnumerator() => _triggers.GetEnumerator();
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -397,29 +284,25 @@ namespace Microsoft.Win32.TaskScheduler
     /// <summary>
     /// A task definition's actions.
     /// </summary>
-    public sealed class ActionCollection : IEnumerable<Action>
+    public sealed class ActionCollection : IEnumerable<ExecAction>
     {
-        private readonly List<Action> _actions = new List<Action>();
+        private readonly List<ExecAction> _actions = new List<ExecAction>();
 
         internal ActionCollection()
         {
         }
 
-        /// <summary>The number of actions.</summary>
-        public int Count => _actions.Count;
-
         /// <summary>
         /// Adds an action and returns it.
         /// </summary>
-        public TAction Add<TAction>(TAction action)
-            where TAction : Action
+        public ExecAction Add(ExecAction action)
         {
             _actions.Add(action ?? throw new System.ArgumentNullException(nameof(action)));
             return action;
         }
 
         /// <inheritdoc />
-        public IEnumerator<Action> GetEnumerator() => _actions.GetEnumerator();
+        public IEnumerator<ExecAction> GetEnumerator() => _actions.GetEnumerator();
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -440,8 +323,6 @@ namespace Microsoft.Win32.TaskScheduler
         public System.DateTime StartBoundary { get; set; }
 
         public DaysOfTheWeek DaysOfWeek { get; set; }
-
-        public short WeeksInterval { get; set; }
     }
 
     /// <summary>A stored exec action.</summary>

@@ -5,7 +5,6 @@ using System.IO.Compression;
 using System.Linq;
 
 using IXVEVO.Honeycomb.Sdk.Win10.Logging.Hosts;
-using IXVEVO.SecurityDashboard.Host.Messaging;
 using IXVEVO.SecurityDashboard.Host.Messaging.LogCollection;
 
 namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.LogCollection
@@ -54,7 +53,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.LogCollection
             }
             catch (Exception ex)
             {
-                SetException(response.Body, ex, request);
+                response.Body.SetException(ex, request, _hostLogger);
             }
 
             _hostLogger.Debug("Returning {@Response} - CorrelationId: {CorrelationId}", response.GetType(), response.CorrelationId);
@@ -86,7 +85,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.LogCollection
             }
             catch (Exception ex)
             {
-                SetException(response.Body, ex, request);
+                response.Body.SetException(ex, request, _hostLogger);
             }
 
             _hostLogger.Debug("Returning {@Response} - CorrelationId: {CorrelationId}", response.GetType(), response.CorrelationId);
@@ -117,7 +116,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.LogCollection
             }
             catch (Exception ex)
             {
-                SetException(response.Body, ex, request);
+                response.Body.SetException(ex, request, _hostLogger);
             }
 
             _hostLogger.Debug("Returning {@Response} - CorrelationId: {CorrelationId}", response.GetType(), response.CorrelationId);
@@ -129,19 +128,6 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.LogCollection
         {
             var folder = LogFolders.Logs;
             return Directory.Exists(folder) ? Directory.GetFiles(folder) : Array.Empty<string>();
-        }
-
-        private void SetException(BaseResponseBody body, Exception ex, object request)
-        {
-            _hostLogger.Debug(ex, "Error Handling {@Request}", request.GetType());
-
-            body.ExceptionBody = new ExceptionBody
-            {
-                ExceptionType = ex.GetType().Name,
-                ExceptionMessage = ex.Message
-            };
-
-            body.ReturnCode = uint.MaxValue;
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using IXVEVO.Honeycomb.Sdk.Win10.Logging.Hosts;
-using IXVEVO.SecurityDashboard.Host.Messaging;
 using IXVEVO.SecurityDashboard.Host.Messaging.ModuleApi;
 using IXVEVO.SecurityDashboard.Sdk.Modules;
 
@@ -47,15 +46,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.ModuleApi
             }
             catch (Exception ex)
             {
-                _hostLogger.Debug(ex, "Error Handling {@Request}", request.GetType());
-
-                response.Body.ExceptionBody = new ExceptionBody
-                {
-                    ExceptionType = ex.GetType().Name,
-                    ExceptionMessage = ex.Message
-                };
-
-                response.Body.ReturnCode = uint.MaxValue;
+                response.Body.SetException(ex, request, _hostLogger);
             }
 
             _hostLogger.Debug("Returning {@Response} - CorrelationId: {CorrelationId}", response.GetType(), response.CorrelationId);

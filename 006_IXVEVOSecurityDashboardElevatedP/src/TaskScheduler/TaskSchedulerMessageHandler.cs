@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using IXVEVO.Honeycomb.Sdk.Win10.Logging.Hosts;
-using IXVEVO.SecurityDashboard.Host.Messaging;
 using IXVEVO.SecurityDashboard.Host.Messaging.TaskScheduler;
 using IXVEVO.SecurityDashboard.Utilities.Common;
 using Microsoft.Win32.TaskScheduler;
@@ -55,7 +54,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.TaskScheduler
             }
             catch (Exception ex)
             {
-                SetException(response.Body, ex, request);
+                response.Body.SetException(ex, request, _hostLogger);
             }
 
             _hostLogger.Debug("Returning {@Response} - CorrelationId: {CorrelationId}", response.GetType(), response.CorrelationId);
@@ -93,7 +92,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.TaskScheduler
             }
             catch (Exception ex)
             {
-                SetException(response.Body, ex, request);
+                response.Body.SetException(ex, request, _hostLogger);
             }
 
             _hostLogger.Debug("Returning {@Response} - CorrelationId: {CorrelationId}", response.GetType(), response.CorrelationId);
@@ -117,7 +116,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.TaskScheduler
             }
             catch (Exception ex)
             {
-                SetException(response.Body, ex, request);
+                response.Body.SetException(ex, request, _hostLogger);
             }
 
             _hostLogger.Debug("Returning {@Response} - CorrelationId: {CorrelationId}", response.GetType(), response.CorrelationId);
@@ -127,18 +126,5 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.TaskScheduler
 
         // DaysOfTheWeek has one bit per day, Sunday the lowest, in DayOfWeek's order.
         private static DaysOfTheWeek ToDaysOfTheWeek(DayOfWeek day) => (DaysOfTheWeek)(1 << (int)day);
-
-        private void SetException(BaseResponseBody body, Exception ex, object request)
-        {
-            _hostLogger.Debug(ex, "Error Handling {@Request}", request.GetType());
-
-            body.ExceptionBody = new ExceptionBody
-            {
-                ExceptionType = ex.GetType().Name,
-                ExceptionMessage = ex.Message
-            };
-
-            body.ReturnCode = uint.MaxValue;
-        }
     }
 }

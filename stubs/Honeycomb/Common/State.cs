@@ -10,11 +10,6 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Common
     public static class StateValue
     {
         /// <summary>
-        /// Nothing has happened yet.
-        /// </summary>
-        public const int Initial = 0;
-
-        /// <summary>
         /// The work the state guards is done.
         /// </summary>
         public const int Done = int.MaxValue - 2;
@@ -45,13 +40,11 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Common
             /// <summary>
             /// Disposed.
             /// </summary>
-            public const int Disposed = int.MaxValue;
+            internal const int Disposed = int.MaxValue;
         }
 
-        /// <summary>
-        /// The current value.
-        /// </summary>
-        public int Value => Volatile.Read(ref _value);
+        // The current value.
+        private int Value => Volatile.Read(ref _value);
 
         /// <summary>
         /// Moves to <paramref name="newState"/> when it is later than the current state; returns the state before.
@@ -84,7 +77,7 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Common
         public static bool operator <(State state, int value) => state.Value < value;
 
         /// <summary>
-        /// Compares the current value with a state value.
+        /// Compares the current value with a state value; C# requires it beside &lt;.
         /// </summary>
         public static bool operator >(State state, int value) => state.Value > value;
     }

@@ -18,6 +18,16 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Unit.Tests.Support
         internal static void Initialize()
         {
             Directory.CreateDirectory(Root);
+            AppDomain.CurrentDomain.ProcessExit += (_, _) =>
+            {
+                try
+                {
+                    Directory.Delete(Root, true);
+                }
+                catch (Exception exception) when (exception is IOException or UnauthorizedAccessException)
+                {
+                }
+            };
             Environment.SetEnvironmentVariable("WINDOWS_STANDIN_ROOT", Root);
             Environment.SetEnvironmentVariable("SYSTEM_INTERFACE_LOG_FOLDER", Path.Combine(Root, "logs"));
             Environment.SetEnvironmentVariable("PATH", Path.Combine(RepositoryRoot(), "stubs", "bin") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));

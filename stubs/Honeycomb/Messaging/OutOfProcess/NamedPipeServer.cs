@@ -20,11 +20,6 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Messaging.OutOfProcess
         /// Creates the pipe and sends requests.
         /// </summary>
         Server,
-
-        /// <summary>
-        /// Connects to the pipe and answers requests.
-        /// </summary>
-        Client,
     }
 
     /// <summary>
@@ -37,16 +32,11 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Messaging.OutOfProcess
         private volatile bool _hasConnection;
 
         /// <summary>
-        /// Creates the pipe <paramref name="pipeName"/>. Unix domain sockets carry no ACLs, so
-        /// <paramref name="security"/> is not applied to the pipe.
+        /// Creates the pipe <paramref name="pipeName"/>; the server plays the <see cref="Role.Server"/> role, the only
+        /// one there is. Unix domain sockets carry no ACLs, so <paramref name="security"/> is not applied to the pipe.
         /// </summary>
         public NamedPipeServer(string pipeName, Role role, PipeSecurity security, PipeDirection direction, int maxInstances)
         {
-            if (role != Role.Server)
-            {
-                ExceptionHelper.ThrowArgumentException($"A {nameof(NamedPipeServer)} plays the {Role.Server} role.");
-            }
-
             _stream = new NamedPipeServerStream(pipeName, direction, maxInstances, PipeTransmissionMode.Byte, System.IO.Pipes.PipeOptions.Asynchronous);
         }
 

@@ -14,38 +14,30 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Messaging.OutOfProcess
     public enum PipeAccessRights
     {
         /// <summary>
-        /// Read from the pipe.
-        /// </summary>
-        Read = 1,
-
-        /// <summary>
-        /// Write to the pipe.
-        /// </summary>
-        Write = 2,
-
-        /// <summary>
         /// Read from and write to the pipe.
         /// </summary>
-        ReadWrite = Read | Write,
+        ReadWrite = 3,
     }
 
     /// <summary>
     /// Allows or denies an identity rights on a pipe.
     /// </summary>
-    public sealed class PipeAccessRule : AccessRule
+    public sealed class PipeAccessRule : AuthorizationRule
     {
+        private readonly AccessControlType _type;
+
         /// <summary>
         /// Creates a rule that allows or denies <paramref name="identity"/> the <paramref name="rights"/>.
         /// </summary>
         public PipeAccessRule(IdentityReference identity, PipeAccessRights rights, AccessControlType type)
-            : base(identity, (int)rights, false, InheritanceFlags.None, PropagationFlags.None, type)
+            : base(identity, (int)rights)
         {
+            _type = type;
         }
 
-        /// <summary>
-        /// The rights the rule allows or denies.
-        /// </summary>
-        public PipeAccessRights PipeAccessRights => (PipeAccessRights)AccessMask;
+        // The same rule, its identity translated to targetType.
+        internal PipeAccessRule Translate(Type targetType) =>
+            new PipeAccessRule(IdentityReference.Translate(targetType), (PipeAccessRights)AccessMask, _type);
     }
 
     /// <summary>
@@ -62,11 +54,6 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Messaging.OutOfProcess
         public void SetOwner(IdentityReference identity) => _owner = identity ?? throw new ArgumentNullException(nameof(identity));
 
         /// <summary>
-        /// The pipe's owner, translated to <paramref name="targetType"/>; null when none is set.
-        /// </summary>
-        public IdentityReference GetOwner(Type targetType) => _owner?.Translate(targetType);
-
-        /// <summary>
         /// The access rules, with identities translated to <paramref name="targetType"/>; all rules here are explicit.
         /// </summary>
         public AuthorizationRuleCollection GetAccessRules(bool includeExplicit, bool includeInherited, Type targetType)
@@ -76,7 +63,7 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Messaging.OutOfProcess
             {
                 foreach (var rule in _rules)
                 {
-                    collection.AddRule(new PipeAccessRule(rule.IdentityReference.Translate(targetType), rule.PipeAccessRights, rule.AccessControlType));
+                    collection.AddRule(rule.Translate(targetType));
                 }
             }
 
