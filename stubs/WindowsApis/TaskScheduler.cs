@@ -189,10 +189,10 @@ namespace Microsoft.Win32.TaskScheduler
         }
 
         /// <summary>When the task runs.</summary>
-        public TriggerCollection Triggers { get; } = new TriggerCollection();
+        public TaskDefinitionCollection<WeeklyTrigger> Triggers { get; } = new TaskDefinitionCollection<WeeklyTrigger>();
 
         /// <summary>What the task runs.</summary>
-        public ActionCollection Actions { get; } = new ActionCollection();
+        public TaskDefinitionCollection<ExecAction> Actions { get; } = new TaskDefinitionCollection<ExecAction>();
 
         internal static TaskDefinition FromRecord(TaskRecord record)
         {
@@ -256,53 +256,27 @@ namespace Microsoft.Win32.TaskScheduler
     }
 
     /// <summary>
-    /// A task definition's triggers.
+    /// A task definition's triggers or actions.
     /// </summary>
-    public sealed class TriggerCollection : IEnumerable<WeeklyTrigger>
+    public sealed class TaskDefinitionCollection<T> : IEnumerable<T> where T : class
     {
-        private readonly List<WeeklyTrigger> _triggers = new List<WeeklyTrigger>();
+        private readonly List<T> _items = new List<T>();
 
-        internal TriggerCollection()
+        internal TaskDefinitionCollection()
         {
         }
 
         /// <summary>
-        /// Adds a trigger and returns it.
+        /// Adds a trigger or action and returns it.
         /// </summary>
-        public WeeklyTrigger Add(WeeklyTrigger unboundTrigger)
+        public T Add(T item)
         {
-            _triggers.Add(unboundTrigger ?? throw new System.ArgumentNullException(nameof(unboundTrigger)));
-            return unboundTrigger;
+            _items.Add(item ?? throw new System.ArgumentNullException(nameof(item)));
+            return item;
         }
 
         /// <inheritdoc />
-        public IEnumerator<WeeklyTrigger> GetEnumerator() => _triggers.GetEnumerator();
-
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    /// <summary>
-    /// A task definition's actions.
-    /// </summary>
-    public sealed class ActionCollection : IEnumerable<ExecAction>
-    {
-        private readonly List<ExecAction> _actions = new List<ExecAction>();
-
-        internal ActionCollection()
-        {
-        }
-
-        /// <summary>
-        /// Adds an action and returns it.
-        /// </summary>
-        public ExecAction Add(ExecAction action)
-        {
-            _actions.Add(action ?? throw new System.ArgumentNullException(nameof(action)));
-            return action;
-        }
-
-        /// <inheritdoc />
-        public IEnumerator<ExecAction> GetEnumerator() => _actions.GetEnumerator();
+        public IEnumerator<T> GetEnumerator() => _items.GetEnumerator();
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
