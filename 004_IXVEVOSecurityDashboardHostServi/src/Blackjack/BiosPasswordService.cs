@@ -67,7 +67,8 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Blackjack
             var lastBoot = await GetLastBoot().ConfigureAwait(false);
             if (!DateTime.TryParse(
                   await _registryService.GetStringAsync(KeyPath.CurrentUserSoftwareSystemController, LastTryKeyName).ConfigureAwait(false),
-                  out var lastTry) || lastBoot > lastTry)
+                  CultureInfo.InvariantCulture, DateTimeStyles.None,
+                  out var lastTry) || lastBoot.ToUniversalTime() > lastTry)
             {
                 await AttemptSucceeded().ConfigureAwait(false);
             }

@@ -1,3 +1,5 @@
+using System;
+
 namespace IXVEVO.SecurityDashboard.Sdk.Services.HpSystemInformation
 {
     public class HpSystemInformationService : IHpSystemInformationService
@@ -13,7 +15,7 @@ namespace IXVEVO.SecurityDashboard.Sdk.Services.HpSystemInformation
                 smBios.SystemInformation?.ProductName,
                 smBios.SystemInformation?.SerialNumber,
                 smBios.SystemInformation?.SKUNumber,
-                smBios.SystemInformation?.UUID, // The UUID is a byte array, so it is converted to a read-only memory of bytes.
+                smBios.SystemInformation?.UUID is byte[] uuid ? uuid : (ReadOnlyMemory<byte>?)null, // The UUID is a byte array, so it is converted to a read-only memory of bytes.
                 smBios.SystemInformation?.Version,
                 smBios.SystemInformation?.WakeupType
             );

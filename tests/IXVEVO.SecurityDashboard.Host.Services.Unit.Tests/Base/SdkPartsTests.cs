@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using IXVEVO.SecurityDashboard.Host.Services.Unit.Tests.Support;
 using IXVEVO.SecurityDashboard.Sdk.Services;
@@ -25,6 +26,25 @@ public sealed class SdkPartsTests
         Assert.Equal(("Example Computers Inc.", "ExampleBook 840", "1.0", "SN0001", "SKU-840", "ExampleBook", (byte?)6),
             (info.Manufacturer, info.ProductName, info.Version, info.SerialNumber, info.SkuNumber, info.Family, info.WakeupType));
         Assert.Equal(Convert.FromHexString("2B0A1F5E4D3C5F4E8A9B000000000840"), info.Uuid.Value.ToArray());
+    }
+
+    [Fact]
+    public void SystemInformationWithoutASystemTableIsNull()
+    {
+        new HpSystemInformationService().GetSystemInformation();
+        var file = Path.Combine(StandIn.Root, "wmi-repository.json");
+        var repository = File.ReadAllText(file);
+        try
+        {
+            File.WriteAllText(file, Regex.Replace(repository, "\"SMBiosData\": *\"(?!uint8)[^\"]*\"", "\"SMBiosData\":\"fwT//gAA\""));
+            var info = new HpSystemInformationService().GetSystemInformation();
+            Assert.Null(info.Manufacturer);
+            Assert.Null(info.Uuid);
+        }
+        finally
+        {
+            File.WriteAllText(file, repository);
+        }
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using Autofac;
 using IXVEVO.SecurityDashboard.Host.Services.Unit.Tests.Support;
@@ -11,8 +12,10 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Unit.Tests.EndToEnd;
 public sealed class BiosPasswordTests
 {
     [Fact]
-    public async Task AttemptsCountDownToARefusalAndStartOverAfterANewBoot()
+    public async Task AttemptsCountDownToARefusalAndStartOverAfterANewBootUnderADayFirstCulture()
     {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-GB");
         StandIn.SetBiosPassword("bios-right");
         try
         {
@@ -43,6 +46,7 @@ public sealed class BiosPasswordTests
         {
             StandIn.SetBiosPassword("");
             HostFixture.SetLastBoot(null);
+            CultureInfo.CurrentCulture = culture;
         }
     }
 

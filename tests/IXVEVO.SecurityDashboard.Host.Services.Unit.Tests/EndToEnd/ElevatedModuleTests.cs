@@ -15,7 +15,6 @@ public sealed class ElevatedModuleTests
     private static readonly Guid EchoApiId = new("0F3B2A71-5C44-4E2B-8D6A-9A1E7C3D5B20");
     private const string ElevatedModuleId = "6d1c7e0b-3f55-4b7a-9e0d-2b8c4a1f9e31";
     private const string PlainModuleId = "a4e5f3c2-1b0d-4c9e-8f7a-6b5d4c3b2a19";
-    private const string ModulesKey = @"SOFTWARE\HP\HP Client Security Manager\Modules";
     private static readonly string FolderModule = Path.Combine(StandIn.OutputFolder, "modules", "Fixture.honeycomb.dll");
 
     [Fact]
@@ -39,7 +38,7 @@ public sealed class ElevatedModuleTests
         Assert.False(File.Exists(FolderModule));
         var folder = Directory.CreateDirectory(Path.Combine(StandIn.Root, "e2e-modules")).FullName;
         File.Copy(StandIn.FixtureModule, Path.Combine(folder, "Fixture.honeycomb.dll"), true);
-        using var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(ModulesKey);
+        using var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(StandIn.ModulesKey);
         key.SetValue("E2EFixture", folder);
         try
         {

@@ -66,6 +66,7 @@ public sealed class SystemServicesTests
         Assert.Equal((3, 3, null), (emulator.GetValue(key, "Value", null), registry.GetValue(location, "Value", null), registry.GetValue(key, "Value", null)));
         Assert.Equal(9L, emulator.GetValue(key, "Default", 9L));
         Assert.Equal(9L, registry.GetValue(location, "Default", null));
+        Assert.Null(emulator.GetValue(key, "NeverSet", null));
     }
 
     [Fact]
@@ -98,7 +99,7 @@ public sealed class SystemServicesTests
         var second = Folder(Path.Combine(StandIn.Root, "InProcessModulesB"), "InProcessTwice.honeycomb.dll");
         var modules = Path.GetFullPath(Path.Combine(StandIn.OutputFolder, "modules"));
         var own = Folder(Path.Combine(modules, "InProcessModules"), "InProcessOnce.honeycomb.dll");
-        using var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\HP\HP Client Security Manager\Modules");
+        using var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(StandIn.ModulesKey);
         key.SetValue("InProcessModulesA", first);
         key.SetValue("InProcessModulesB", second);
         try

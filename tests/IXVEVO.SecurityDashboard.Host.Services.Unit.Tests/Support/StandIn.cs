@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Xunit;
 
@@ -40,6 +41,12 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Unit.Tests.Support
 
         public static string RepositoryRoot([CallerFilePath] string path = "") =>
             Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path)!, "..", "..", ".."));
+
+        /// <summary>
+        /// The HKEY_LOCAL_MACHINE key whose values name the folders CustomModuleAssemblyLocator searches.
+        /// </summary>
+        public static string ModulesKey { get; } = (string)typeof(Host.Services.CustomModuleAssemblyLocator)
+            .GetField("CustomModulePathKey", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
 
         public static string FixtureModule => Path.Combine(OutputFolder, "fixture-modules", "Fixture.honeycomb.dll");
 

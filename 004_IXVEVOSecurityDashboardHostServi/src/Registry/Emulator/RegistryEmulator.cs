@@ -39,7 +39,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Registry.Emulator
                 throw new InvalidConstraintException("Could not create Registry Key: " + keyName + @"\" + subKey);
             }
             object emulatedValue = emulationKey.GetValue(valueName, defaultValue);
-            if (emulatedValue == defaultValue)
+            if (emulatedValue == defaultValue && defaultValue != null)
             {
                 _logger.Verbose("");
                 emulationKey.SetValue(valueName, defaultValue, defaultValue?.GetType()  == typeof(long) ? RegistryValueKind.QWord : RegistryValueKind.String);
