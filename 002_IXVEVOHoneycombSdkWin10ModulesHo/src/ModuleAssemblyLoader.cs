@@ -41,6 +41,12 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Modules.Hosts
             {
                 foreach (var modulePath in results.ModuleAssemblyPaths)
                 {
+                    if (_loadedModuleInfosByPath.ContainsKey(modulePath))
+                    {
+                        _hostLogger.Debug("Module assembly {Path} is already loaded", modulePath);
+                        continue;
+                    }
+
                     if (verifyDigitalSignature)
                     {
                         _hostLogger.Debug("Verifying digital signature for module assembly {Path}", modulePath);

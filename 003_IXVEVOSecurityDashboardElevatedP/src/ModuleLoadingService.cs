@@ -105,9 +105,9 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
                         } );
                     } );
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
-
+                    _hostLogger.Error( exception, "Modules of module assembly {ModuleAssembly} could not be registered", moduleAssembly.GetType().FullName );
                 }
             }
             _completeModuleLoader.SignalModulesLoaded();

@@ -91,8 +91,13 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
                 _logCollectionMessageHandler.UnRegisterClient( LogCollectionMessageReceiver );
             }).ContinueWith( t =>
             {
+                if ( t.IsFaulted )
+                {
+                    _hostLogger.Error( t.Exception, "Named pipe connection failed" );
+                }
+
                 _hostLogger.Information( "Finished receiving messages" );
-                Environment.Exit( 0 );
+                Environment.Exit( t.IsFaulted ? 1 : 0 );
             } );            
 
             return taskCompletionSource.Task;
@@ -100,7 +105,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
 
         private void ValidateNamedPipeClient(NamedPipeClient namedPipeClient )
         {
-            if ( !NativeMethods.GetNamedPipeClientProcessId( namedPipeClient.Handle.DangerousGetHandle(), out var serverPid ) )
+            if ( !NativeMethods.GetNamedPipeServerProcessId( namedPipeClient.Handle.DangerousGetHandle(), out var serverPid ) )
             {
                 ExceptionHelper.ThrowInvalidOperationException("Unable to get server process id from pipe server.");
             }
@@ -109,7 +114,10 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
             const int MAX_UTF16_CHAR = 2000;
             uint size = 2000;
             StringBuilder path = new StringBuilder(MAX_UTF16_CHAR);
-            if ( !NativeMethods.QueryFullProcessImageName( NativeMethods.OpenProcess( NativeMethods.ProcessAccessFlags.QueryLimitedInformation, false, (int)serverPid ), 0, path, ref size ) )
+            var processHandle = NativeMethods.OpenProcess( NativeMethods.ProcessAccessFlags.QueryLimitedInformation, false, (int)serverPid );
+            var pathQueried = NativeMethods.QueryFullProcessImageName( processHandle, 0, path, ref size );
+            NativeMethods.CloseHandle( processHandle );
+            if ( !pathQueried )
             {
                 ExceptionHelper.ThrowFileNotFoundException($"Unable to get path of process with the following Process ID: {serverPid}");
             }

@@ -43,48 +43,53 @@ namespace IXVEVO.SecurityDashboard.Host.Services
 				registryKey = null;
 			}
 
-			var moduleNames = registryKey?.GetValueNames() ?? Array.Empty<string>();
-			_hostLogger.Verbose("Found {Count} Custom Module Paths", moduleNames.Length);
-
-			foreach (var moduleName in moduleNames)
+			try
 			{
-				_hostLogger.Information("Entry Found for Module Name: {ModuleName}", moduleName);
+				var moduleNames = registryKey?.GetValueNames() ?? Array.Empty<string>();
+				_hostLogger.Verbose("Found {Count} Custom Module Paths", moduleNames.Length);
 
-				// Missing value data becomes an empty string, which fails Directory.Exists, so the
-				// entry is logged and skipped.
-				var directoryPath = registryKey!.GetValue(moduleName, string.Empty).ToString() ??
-									string.Empty;
-				if (!Directory.Exists(directoryPath))
+				foreach (var moduleName in moduleNames)
 				{
-					_hostLogger.Error(
-						"Path: {Path} provided by Module Name: {ModuleName} does not exist!",
-						directoryPath,
-						moduleName);
-					continue;
-				}
+					_hostLogger.Information("Entry Found for Module Name: {ModuleName}", moduleName);
 
-				// AllDirectories also finds module assemblies in subfolders of the listed folder.
-				var moduleAssemblyPaths = Directory
-										 .GetFiles(directoryPath, ModuleSearchPattern, SearchOption.AllDirectories)
-										 .ToImmutableArray();
-				// The check skips the per-path loop when Verbose logging is off.
-				if (_hostLogger.IsEnabled(Serilog.Events.LogEventLevel.Verbose))
-				{
-					foreach (var moduleAssemblyPath in moduleAssemblyPaths)
+					// Missing value data becomes an empty string, which fails Directory.Exists, so the
+					// entry is logged and skipped.
+					var directoryPath = registryKey!.GetValue(moduleName, string.Empty).ToString() ??
+										string.Empty;
+					if (!Directory.Exists(directoryPath))
 					{
-						_hostLogger.Verbose(
-							"Found module assembly at {Path}",
-							moduleAssemblyPath);
+						_hostLogger.Error(
+							"Path: {Path} provided by Module Name: {ModuleName} does not exist!",
+							directoryPath,
+							moduleName);
+						continue;
 					}
+
+					// AllDirectories also finds module assemblies in subfolders of the listed folder.
+					var moduleAssemblyPaths = Directory
+											 .GetFiles(directoryPath, ModuleSearchPattern, SearchOption.AllDirectories)
+											 .ToImmutableArray();
+					// The check skips the per-path loop when Verbose logging is off.
+					if (_hostLogger.IsEnabled(Serilog.Events.LogEventLevel.Verbose))
+					{
+						foreach (var moduleAssemblyPath in moduleAssemblyPaths)
+						{
+							_hostLogger.Verbose(
+								"Found module assembly at {Path}",
+								moduleAssemblyPath);
+						}
+					}
+
+					yield return new ModuleAssemblySearchResults(
+						directoryPath,
+						ModuleSearchPattern,
+						moduleAssemblyPaths.Distinct());
 				}
-
-				yield return new ModuleAssemblySearchResults(
-					directoryPath,
-					ModuleSearchPattern,
-					moduleAssemblyPaths.Distinct());
 			}
-
-			registryKey?.Dispose();
+			finally
+			{
+				registryKey?.Dispose();
+			}
 		}
 
 		private class ModuleAssemblySearchResults : IModuleAssemblySearchResults

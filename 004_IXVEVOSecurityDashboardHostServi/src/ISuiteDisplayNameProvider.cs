@@ -6,7 +6,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services
 	public interface ISuiteDisplayNameProvider
 	{
 		/// <summary>
-		/// The suite's name: the first non-empty name set; null before it, and for good once a name is set again.
+		/// The suite's name: the first non-empty name set; null before it. Later names are ignored.
 		/// </summary>
 		string SuiteDisplayName { get; set; }
 	}

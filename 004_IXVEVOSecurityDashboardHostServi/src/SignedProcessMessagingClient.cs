@@ -28,7 +28,9 @@ namespace IXVEVO.SecurityDashboard.Host.Services
             // Call a native PInvoke function to get the promoted processes path
             var processHandle = NativeMethods.OpenProcess(NativeMethods.ProcessAccessFlags.QueryLimitedInformation, false, promotedProcessId);
             HostLogger.Verbose($"Querying process {promotedProcessId} for path");
-            if (!NativeMethods.QueryFullProcessImageName(processHandle, 0, sb, ref nSize))
+            var pathQueried = NativeMethods.QueryFullProcessImageName(processHandle, 0, sb, ref nSize);
+            NativeMethods.CloseHandle(processHandle);
+            if (!pathQueried)
             {
                 NamedPipeServer.Disconnect();
                 HostLogger.Information(
@@ -68,8 +70,9 @@ namespace IXVEVO.SecurityDashboard.Host.Services
             var (publicKeyResult, thumbprint) = _digitalSignatureService.VerifyPeBinaryPublicKey(sb.ToString(), httpsCertificates);
             if (publicKeyResult != VerifyPeBinaryPublicKeyResult.Success)
             {
+                NamedPipeServer.Disconnect();
                 HostLogger.Information(
-                    $"{sb} server process does not have a valid digital signature public key.");
+                    $"NamedPipeServer disconnected; {sb} server process does not have a valid digital signature public key.");
 
                 ExceptionHelper.ThrowFileNotFoundException($"{sb} server process does not have a valid digital signature public key.");
             }

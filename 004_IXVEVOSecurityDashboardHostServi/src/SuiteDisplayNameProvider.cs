@@ -13,7 +13,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services
 
             set
             {
-                _suiteDisplayName = _suiteDisplayName?.Length == 0 && value?.Length > 0 ? value : null;
+                _suiteDisplayName = _suiteDisplayName?.Length == 0 && value?.Length > 0 ? value : _suiteDisplayName;
             }
         }
 

@@ -37,7 +37,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.AgentUpload
                 JsonElement two = one.GetProperty(valueName);
                 return two.GetInt32();
             }
-            catch (JsonException ex)
+            catch (Exception ex) when (ex is JsonException || ex is KeyNotFoundException || ex is InvalidOperationException || ex is FormatException)
             {
                 _logger.Error("Unable to parse json " + uploadProgressJson);
                 _logger.Error(ex);

@@ -43,7 +43,7 @@ namespace IXVEVO.SecurityDashboard.Sdk.Services.HpSystemInformation
                 // The length counts only the formatted area, header included; the strings follow
                 // it.
                 byte nLength = this.RawData[offset + 1];
-                ushort nHandle = (ushort)((this.RawData[offset + 2] << 8) | this.RawData[offset + 3]);
+                ushort nHandle = (ushort)(this.RawData[offset + 2] | (this.RawData[offset + 3] << 8));
 
                 // check for invalid length (will also invalidate next loop test)
                 if ((offset + nLength > this.RawData.Length) || (nLength <= 4))

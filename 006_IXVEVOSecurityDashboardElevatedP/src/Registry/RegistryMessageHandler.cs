@@ -28,7 +28,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.Registry
                 var key = KeyPathValidation.ToString(request.Body.Path);
                 this._hostLogger.Debug("{KeyName} - {ValueName}", key, request.Body.ValueName);
 
-                this._registry.SetValue(key, request.Body.ValueName.NotNull(nameof(request.Body.ValueName)), request.Body.Value, RegistryValueKind.DWord);
+                this._registry.SetValue(key, request.Body.ValueName.NotNull(nameof(request.Body.ValueName)), unchecked((int)request.Body.Value), RegistryValueKind.DWord);
             }
             catch (Exception e)
             {
@@ -52,7 +52,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.Registry
                 this._hostLogger.Debug("{KeyName} - {ValueName}", key, request.Body.ValueName);
 
                 var result = this._registry.GetValue(key, request.Body.ValueName.NotNull(nameof(request.Body.ValueName)), 0u);
-                response.Body.Value = Convert.ToUInt32(result);
+                response.Body.Value = result is int dword ? unchecked((uint)dword) : Convert.ToUInt32(result);
             }
             catch (Exception e)
             {

@@ -1,7 +1,7 @@
-// Stand-in for the vendor SDK's Win32 imports (IXVEVO.Honeycomb.Sdk.Win10.Common.NativeMethods): a pipe's peer
-// process id comes from SO_PEERCRED on the pipe's Unix domain socket (on Linux a .NET named pipe is one, and its
-// SafePipeHandle holds the socket's descriptor), a "process handle" is the process id itself, and a process's
-// image path is the target of /proc/<pid>/exe.
+// Stand-in for the vendor SDK's Win32 imports (IXVEVO.Honeycomb.Sdk.Win10.Common.NativeMethods): on Linux a .NET
+// named pipe is a Unix domain socket and its SafePipeHandle holds the socket's descriptor. The server's end is the one
+// bound to the pipe's path (getsockname names it); the other end's process id comes from SO_PEERCRED. A "process
+// handle" is the process id itself, and a process's image path is the target of /proc/<pid>/exe.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -16,6 +16,7 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Common
     {
         private const int SolSocket = 1;
         private const int SoPeerCred = 17;
+        private const int UnixAddressLength = 110;
 
         /// <summary>
         /// Access rights asked for when opening a process.
@@ -30,24 +31,22 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Common
         }
 
         /// <summary>
-        /// Gets the process id of the other end of a connected pipe (the client for a server, the server for a client).
+        /// Gets the process id of a connected pipe's client, whichever end the handle is.
         /// </summary>
         /// <param name="pipeHandle">The pipe's handle (its socket descriptor).</param>
-        /// <param name="processId">The peer's process id.</param>
+        /// <param name="processId">The client's process id.</param>
         /// <returns>False when the handle is not a connected socket.</returns>
-        public static bool GetNamedPipeClientProcessId(IntPtr pipeHandle, out uint processId)
-        {
-            var credentials = default(UnixCredentials);
-            var length = Marshal.SizeOf<UnixCredentials>();
-            if (getsockopt((int)pipeHandle, SolSocket, SoPeerCred, ref credentials, ref length) != 0 || credentials.Pid <= 0)
-            {
-                processId = 0;
-                return false;
-            }
+        public static bool GetNamedPipeClientProcessId(IntPtr pipeHandle, out uint processId) =>
+            GetEndProcessId(pipeHandle, false, out processId);
 
-            processId = (uint)credentials.Pid;
-            return true;
-        }
+        /// <summary>
+        /// Gets the process id of a connected pipe's server, whichever end the handle is.
+        /// </summary>
+        /// <param name="pipeHandle">The pipe's handle (its socket descriptor).</param>
+        /// <param name="processId">The server's process id.</param>
+        /// <returns>False when the handle is not a connected socket.</returns>
+        public static bool GetNamedPipeServerProcessId(IntPtr pipeHandle, out uint processId) =>
+            GetEndProcessId(pipeHandle, true, out processId);
 
         /// <summary>
         /// Opens a process: the returned value stands for the process id, <see cref="IntPtr.Zero"/> when no such process runs.
@@ -80,6 +79,34 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Common
             size = (uint)target.Length;
             return true;
         }
+
+        /// <summary>
+        /// Closes a handle <see cref="OpenProcess"/> gave; a process id holds nothing to release.
+        /// </summary>
+        /// <returns>False for <see cref="IntPtr.Zero"/>.</returns>
+        public static bool CloseHandle(IntPtr handle) => handle != IntPtr.Zero;
+
+        private static bool GetEndProcessId(IntPtr pipeHandle, bool serverEnd, out uint processId)
+        {
+            var credentials = default(UnixCredentials);
+            var length = Marshal.SizeOf<UnixCredentials>();
+            var address = new byte[UnixAddressLength];
+            var addressLength = address.Length;
+            if (getsockopt((int)pipeHandle, SolSocket, SoPeerCred, ref credentials, ref length) != 0 || credentials.Pid <= 0 ||
+                getsockname((int)pipeHandle, address, ref addressLength) != 0)
+            {
+                processId = 0;
+                return false;
+            }
+
+            // An address longer than its family field holds the pipe's path: this end is the server's.
+            var isServerEnd = addressLength > sizeof(ushort);
+            processId = (uint)(isServerEnd == serverEnd ? Environment.ProcessId : credentials.Pid);
+            return true;
+        }
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int getsockname(int socket, byte[] address, ref int addressLength);
 
         [DllImport("libc", SetLastError = true)]
         private static extern int getsockopt(int socket, int level, int optionName, ref UnixCredentials optionValue, ref int optionLength);

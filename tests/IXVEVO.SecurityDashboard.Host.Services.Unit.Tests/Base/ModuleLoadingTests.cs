@@ -28,11 +28,14 @@ public sealed class ModuleLoadingTests : ILogEventSink
     void ILogEventSink.Emit(LogEvent logEvent) => _events.Add(logEvent);
 
     [Fact]
-    public void LoadsTheFixtureAssemblyWithItsTwoModules()
+    public void LoadsTheFixtureAssemblyWithItsTwoModulesOnlyOnce()
     {
         var found = Find("fixture-modules");
         var loader = Load(found);
         Assert.Equal(new[] { StandIn.FixtureModule }, found.Single().ModuleAssemblyPaths);
+        Assert.Single(loader.LoadedModuleAssemblies);
+        Assert.Equal(FixtureIds, loader.LoadedModuleInfos.Select(m => m.SdkIdentifier.Id));
+        loader.LoadModuleAssemblies(new ContainerBuilder().Build(), found.Concat(found));
         Assert.Single(loader.LoadedModuleAssemblies);
         Assert.Equal(FixtureIds, loader.LoadedModuleInfos.Select(m => m.SdkIdentifier.Id));
     }

@@ -49,6 +49,14 @@ public sealed class HostServiceRequestTests : IClassFixture<HostFixture>
     }
 
     [Fact]
+    public async Task TheElevatedProgramChecksTheSignatureOfTheHostItConnectsTo()
+    {
+        await _host.Resolve<IRegistryService>().SetStringAsync(KeyPath.HcsmTestingPath, "E2E.Connected", "yes");
+        var log = Directory.GetFiles(Environment.GetEnvironmentVariable("SYSTEM_INTERFACE_LOG_FOLDER")!, "SystemInterface-*.log").SelectMany(File.ReadLines);
+        Assert.Contains(log, line => line.Contains($"Server process {Environment.ProcessPath} has a valid digital signature"));
+    }
+
+    [Fact]
     public async Task UefiKeyIsSavedLoadedDeletedAndThenMissing()
     {
         var uefi = _host.Resolve<IUefiService>();

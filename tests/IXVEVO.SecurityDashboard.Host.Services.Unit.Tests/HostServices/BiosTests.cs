@@ -4,12 +4,14 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.Wmi.HP;
+using IXVEVO.SecurityDashboard.Host.Services.Blackjack.Helper;
 using IXVEVO.SecurityDashboard.Host.Services.Blackjack.WmiCommands;
 using IXVEVO.SecurityDashboard.Host.Services.Unit.Tests.Support;
 using IXVEVO.SecurityDashboard.Sdk.Services.Blackjack.WmiData;
 using IXVEVO.SecurityDashboard.Sdk.Services.Blackjack.WmiData.Flags;
 using IXVEVO.SecurityDashboard.Sdk.Services.Wmi.HP;
 using IXVEVO.SecurityDashboard.SystemInterfaces.Wmi.HP;
+using Org.BouncyCastle.Asn1.X509;
 using Xunit;
 
 namespace IXVEVO.SecurityDashboard.Host.Services.Unit.Tests.HostServices;
@@ -69,6 +71,19 @@ public sealed class BiosTests : IDisposable
     }
 
     private static BlackjackStatus Status() => BlackjackStatus.Create(Send(new GetBlackjackStatus()).Data);
+
+    [Fact]
+    public void ProvisioningCertificatesGiveTheirSerialAsTheAuthorityKeyIdentifierDoes()
+    {
+        using var rsa = RSA.Create(2048);
+        var key = rsa.ExportParameters(false);
+        for (var i = 0; i < 16; i++)
+        {
+            var structure = CertificateHelper.CreateCertificateStructure("user", "machine", key.Modulus!, key.Exponent!);
+            var authority = AuthorityKeyIdentifier.GetInstance(structure.Extensions.GetExtension(X509Extensions.AuthorityKeyIdentifier).GetParsedValue());
+            Assert.Equal(authority.AuthorityCertSerialNumber, structure.SerialNumber.Value);
+        }
+    }
 
     private static byte[] Certificate(RSA rsa)
     {

@@ -154,12 +154,14 @@ public sealed class DashboardServicesTests
     }
 
     [Fact]
-    public void TheSuiteNameIsNullUntilANonEmptyNameIsSet()
+    public void TheSuiteNameIsNullUntilANonEmptyNameIsSetAndThenKeepsIt()
     {
         using var container = HostContainer.Build();
         var provider = container.Resolve<ISuiteDisplayNameProvider>();
         Assert.Null(provider.SuiteDisplayName);
         provider.SuiteDisplayName = "Suite";
+        Assert.Equal("Suite", provider.SuiteDisplayName);
+        provider.SuiteDisplayName = "Other";
         Assert.Equal("Suite", provider.SuiteDisplayName);
     }
 

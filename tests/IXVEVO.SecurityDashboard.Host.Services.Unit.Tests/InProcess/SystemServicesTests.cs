@@ -67,6 +67,8 @@ public sealed class SystemServicesTests
         Assert.Equal(9L, emulator.GetValue(key, "Default", 9L));
         Assert.Equal(9L, registry.GetValue(location, "Default", null));
         Assert.Null(emulator.GetValue(key, "NeverSet", null));
+        Assert.Equal(7, emulator.GetValue(key, "Count", 7));
+        Assert.Equal(7, emulator.GetValue(key, "Count", 0));
     }
 
     [Fact]

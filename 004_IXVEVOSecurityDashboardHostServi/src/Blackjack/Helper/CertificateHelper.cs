@@ -17,7 +17,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Blackjack.Helper
             var x509Name = new X509Name("CN=" + userName + ",O=" + machineName);
 
             var tbsGenerator = new V3TbsCertificateGenerator();
-            tbsGenerator.SetSerialNumber(new DerInteger(serialNumber));
+            tbsGenerator.SetSerialNumber(new DerInteger(new BigInteger(1, serialNumber)));
             tbsGenerator.SetSignature(new AlgorithmIdentifier(PkcsObjectIdentifiers.Sha256WithRsaEncryption, DerNull.Instance));
             tbsGenerator.SetIssuer(x509Name);
             tbsGenerator.SetStartDate(new DerUtcTime(DateTime.Now));

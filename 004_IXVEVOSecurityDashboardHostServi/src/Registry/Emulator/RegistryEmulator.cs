@@ -22,7 +22,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Registry.Emulator
         public void SetValue(string keyName, string valueName, object value, RegistryValueKind valueKind)
         {
             RegistryKey root = GetBaseKeyFromKeyName(keyName, out string subKey);
-            RegistryKey emulationKey = root.CreateSubKey(subKey);
+            using RegistryKey emulationKey = root.CreateSubKey(subKey);
             if (emulationKey == null)
             {
                 throw new InvalidConstraintException("Could not create Registry Key: " + keyName + @"\" + subKey);
@@ -33,7 +33,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Registry.Emulator
         public object GetValue(string keyName, string valueName, object defaultValue)
         {
             RegistryKey root = GetBaseKeyFromKeyName(keyName, out string subKey);
-            RegistryKey emulationKey = root.CreateSubKey(subKey);
+            using RegistryKey emulationKey = root.CreateSubKey(subKey);
             if (emulationKey == null)
             {
                 throw new InvalidConstraintException("Could not create Registry Key: " + keyName + @"\" + subKey);
@@ -42,7 +42,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Registry.Emulator
             if (emulatedValue == defaultValue && defaultValue != null)
             {
                 _logger.Verbose("");
-                emulationKey.SetValue(valueName, defaultValue, defaultValue?.GetType()  == typeof(long) ? RegistryValueKind.QWord : RegistryValueKind.String);
+                emulationKey.SetValue(valueName, defaultValue, defaultValue?.GetType()  == typeof(long) ? RegistryValueKind.QWord : RegistryValueKind.Unknown);
             }
             return emulatedValue;
         }

@@ -22,7 +22,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Wmi.Emulator
         public string GetFeatureByte()
         {
             var featureByteHive = $@"{_subKey}\FEATURE_BYTE";
-            var featureByteKey = RegistryHelper.GetBaseKeyFromKeyName(featureByteHive, out var featureByteSubKey)
+            using var featureByteKey = RegistryHelper.GetBaseKeyFromKeyName(featureByteHive, out var featureByteSubKey)
                 .CreateSubKey(featureByteSubKey);
             if (featureByteKey is null)
             {
