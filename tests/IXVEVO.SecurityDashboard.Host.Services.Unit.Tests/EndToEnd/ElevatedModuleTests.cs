@@ -57,8 +57,7 @@ public sealed class ElevatedModuleTests
             Assert.Equal("echo: e2e", await container.Resolve<IModuleApiInvoker>().Invoke(new EchoApiData(EchoApiId, "e2e")));
         }
 
-        var log = Directory.GetFiles(Environment.GetEnvironmentVariable("SYSTEM_INTERFACE_LOG_FOLDER")!, "SystemInterface-*.log")
-            .SelectMany(File.ReadLines).Where(line => line.Contains("Loading module")).ToList();
+        var log = StandIn.ElevatedLogLines().Where(line => line.Contains("Loading module")).ToList();
         Assert.Contains(log, line => line.Contains(ElevatedModuleId));
         Assert.DoesNotContain(log, line => line.Contains(PlainModuleId));
     }

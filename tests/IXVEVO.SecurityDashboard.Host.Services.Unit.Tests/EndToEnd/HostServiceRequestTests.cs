@@ -52,8 +52,7 @@ public sealed class HostServiceRequestTests : IClassFixture<HostFixture>
     public async Task TheElevatedProgramChecksTheSignatureOfTheHostItConnectsTo()
     {
         await _host.Resolve<IRegistryService>().SetStringAsync(KeyPath.HcsmTestingPath, "E2E.Connected", "yes");
-        var log = Directory.GetFiles(Environment.GetEnvironmentVariable("SYSTEM_INTERFACE_LOG_FOLDER")!, "SystemInterface-*.log").SelectMany(File.ReadLines);
-        Assert.Contains(log, line => line.Contains($"Server process {Environment.ProcessPath} has a valid digital signature"));
+        Assert.Contains(StandIn.ElevatedLogLines(), line => line.Contains($"Server process {Environment.ProcessPath} has a valid digital signature"));
     }
 
     [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Xunit;
@@ -47,6 +49,12 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Unit.Tests.Support
         /// </summary>
         public static string ModulesKey { get; } = (string)typeof(Host.Services.CustomModuleAssemblyLocator)
             .GetField("CustomModulePathKey", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
+
+        /// <summary>
+        /// The lines the elevated programs of this run wrote to their log.
+        /// </summary>
+        public static IEnumerable<string> ElevatedLogLines() =>
+            Directory.GetFiles(Environment.GetEnvironmentVariable("SYSTEM_INTERFACE_LOG_FOLDER")!, "SystemInterface-*.log").SelectMany(File.ReadLines);
 
         public static string FixtureModule => Path.Combine(OutputFolder, "fixture-modules", "Fixture.honeycomb.dll");
 
