@@ -12,9 +12,9 @@ namespace IXVEVO.SecurityDashboard.Sdk.Services._Emulator
         /// <summary>
         /// The type is stored as given; nothing here checks that it implements IModuleEmulator.
         /// </summary>
-        public ModuleEmulatorAttribute(Type moduleModuleEmulatorType)
+        public ModuleEmulatorAttribute(Type moduleEmulatorType)
         {
-            this.ModuleEmulatorType = moduleModuleEmulatorType;
+            this.ModuleEmulatorType = moduleEmulatorType;
         }
     }
 }
