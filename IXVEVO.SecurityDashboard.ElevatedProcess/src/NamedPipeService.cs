@@ -36,7 +36,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
         public NamedPipeService(IHostLogger hostLogger, IRegistryMessageHandler registryMessageHandler, IUefiMessageHandler uefiMessageHandler, 
             IPrivateWmiMessageHandler privateWmiMessageHandler, ITpmMessageHandler tpmMessageHandler, 
             ITaskSchedulerMessageHandler taskSchedulerMessageHandler, IPublicWmiMessageHandler publicWmiMessageHandler,
-            IDigitalSignatureService digitalSignatureService, IModuleApiMessageHandler startCmdMessageHandler,
+            IDigitalSignatureService digitalSignatureService, IModuleApiMessageHandler moduleApiMessageHandler,
             ILogCollectionMessageHandler logCollectionMessageHandler)
         {
             _hostLogger = hostLogger;
@@ -47,7 +47,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
             _publicWmiMessageHandler = publicWmiMessageHandler;
             _taskSchedulerMessageHandler = taskSchedulerMessageHandler;
             _digitalSignatureService = digitalSignatureService;
-            _moduleApiMessageHandler = startCmdMessageHandler;
+            _moduleApiMessageHandler = moduleApiMessageHandler;
             _logCollectionMessageHandler = logCollectionMessageHandler;
         }
 
