@@ -112,7 +112,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
 
             // check that the server PID has a valid HP signature
             const int MAX_UTF16_CHAR = 2000;
-            uint size = 2000;
+            uint size = MAX_UTF16_CHAR;
             StringBuilder path = new StringBuilder(MAX_UTF16_CHAR);
             var processHandle = NativeMethods.OpenProcess( NativeMethods.ProcessAccessFlags.QueryLimitedInformation, false, (int)serverPid );
             var pathQueried = NativeMethods.QueryFullProcessImageName( processHandle, 0, path, ref size );
