@@ -32,7 +32,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
         {
             lifetimeScope = null;
 
-            var moduleAssembly = _moduleAssemblyLoader.LoadedModuleAssemblies.Select( x => x ).SingleOrDefault( y => y.ModuleInfos.Contains( moduleInfo ) );
+            var moduleAssembly = _moduleAssemblyLoader.LoadedModuleAssemblies.SingleOrDefault( y => y.ModuleInfos.Contains( moduleInfo ) );
             if ( moduleAssembly == null )
             {
                 _hostLogger.Warning( "Unable to find Module Assembly for Module: {module}", moduleInfo.SdkIdentifier );
