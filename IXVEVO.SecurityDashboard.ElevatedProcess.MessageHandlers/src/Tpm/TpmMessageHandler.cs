@@ -322,7 +322,7 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.Tpm
 					ExceptionType = ex.GetType().Name,
 					ExceptionMessage = ex.Message
 				};
-				response.Body.ReturnCode = 0xffffffff;
+				response.Body.ReturnCode = uint.MaxValue;
 			}
 
 
