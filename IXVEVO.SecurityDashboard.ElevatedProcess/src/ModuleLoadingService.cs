@@ -84,9 +84,9 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess
                         // register components at the module assembly level based on which modules are included in that module assembly
                         foreach ( IModuleInfo module in moduleAssembly.ModuleInfos )
                         {
-                            foreach ( Type moduleType in module.ModuleType.GetInterfaces() )
+                            foreach ( Type moduleInterface in module.ModuleType.GetInterfaces() )
                             {
-                                if ( moduleType.GetCustomAttributes( typeof( ModuleRequiresElevationAttribute ), true ).Any() )
+                                if ( moduleInterface.GetCustomAttributes( typeof( ModuleRequiresElevationAttribute ), true ).Any() )
                                 {
                                     module.RegisterComponents( c );
                                     elevatedModules.Add( module );
