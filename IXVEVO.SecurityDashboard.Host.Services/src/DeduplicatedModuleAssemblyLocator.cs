@@ -28,43 +28,42 @@ namespace IXVEVO.SecurityDashboard.Host.Services
 		public IEnumerable<IModuleAssemblySearchResults> FindModuleAssemblyPaths()
 		{
 			var custom = _customModuleAssemblyLocator.FindModuleAssemblyPaths();
-			var explicit_modules = _assemblyLocator.FindModuleAssemblyPaths(
+			var explicitModules = _assemblyLocator.FindModuleAssemblyPaths(
 				new ModuleAssemblySearchParameters(
 					ModuleAssemblyRootSearchDirectory.AssemblyLocation,
 					"modules"));
-			var searches = custom.Concat(explicit_modules);
+			var searches = custom.Concat(explicitModules);
 
-			var modules_dirs = new List<string>();
-			var localized = new List<IModuleAssemblySearchResults>();
+			var foundFileNames = new List<string>();
+			var deduplicated = new List<IModuleAssemblySearchResults>();
 			foreach (var search in searches)
 			{
-				// Despite the name, this keeps the file name with its leading directory separator, so
+				// This keeps the file name with its leading directory separator, so
 				// "/m/a/x.honeycomb.dll" gives "/x.honeycomb.dll". Duplicates are found by file
 				// name, compared case-sensitively.
-				var parentDirs = search.ModuleAssemblyPaths.Select(
+				var fileNames = search.ModuleAssemblyPaths.Select(
 					x =>
 					{
-						var str = x;
 						var end = x.Length;
 						var start = x.LastIndexOf(Path.DirectorySeparatorChar);
 						var count = end - start;
-						return str.Substring(start, count);
+						return x.Substring(start, count);
 					});
 
 				// If there is already a match in the previous searches, then don't add it to our list of locations to
 				//  deduplicate.
-				if (modules_dirs.Intersect(parentDirs).Any())
+				if (foundFileNames.Intersect(fileNames).Any())
 				{
-					var warning = search.ModuleAssemblyPaths.Where(x => x.EndsWith(".dll", InvariantCultureIgnoreCase));
-					_logger.Warning($"Ignoring the following duplicate module dlls - {string.Join(", ", warning)}");
+					var ignoredDlls = search.ModuleAssemblyPaths.Where(x => x.EndsWith(".dll", InvariantCultureIgnoreCase));
+					_logger.Warning($"Ignoring the following duplicate module dlls - {string.Join(", ", ignoredDlls)}");
 					continue;
 				}
 
-				modules_dirs.AddRange(parentDirs);
-				localized.Add(search);
+				foundFileNames.AddRange(fileNames);
+				deduplicated.Add(search);
 			}
 
-			return localized;
+			return deduplicated;
 		}
 
 		private readonly ILogger                        _logger;
