@@ -32,10 +32,10 @@ namespace IXVEVO.SecurityDashboard.Host.Services.AgentUpload
         {
             try
             {
-                using JsonDocument second = JsonDocument.Parse(uploadProgressJson, default);
-                JsonElement one = second.RootElement;
-                JsonElement two = one.GetProperty(valueName);
-                return two.GetInt32();
+                using JsonDocument document = JsonDocument.Parse(uploadProgressJson, default);
+                JsonElement root = document.RootElement;
+                JsonElement value = root.GetProperty(valueName);
+                return value.GetInt32();
             }
             catch (Exception ex) when (ex is JsonException || ex is KeyNotFoundException || ex is InvalidOperationException || ex is FormatException)
             {
@@ -68,19 +68,19 @@ namespace IXVEVO.SecurityDashboard.Host.Services.AgentUpload
             {
                 foreach (var bundle in bundles.ToArray())
                 {
-                    string updateProgress = "";
+                    string uploadProgress = "";
 
                     try
                     {
-                        updateProgress = await _registryService.GetStringAsync(KeyPath.LogUploadStatus1, bundle.Id).ConfigureAwait(false);
+                        uploadProgress = await _registryService.GetStringAsync(KeyPath.LogUploadStatus1, bundle.Id).ConfigureAwait(false);
                     }
                     catch (RegistryServiceException)
                     {
                     }
 
-                    if (!string.IsNullOrEmpty(updateProgress))
+                    if (!string.IsNullOrEmpty(uploadProgress))
                     {
-                        switch (GetUploadProgressValue(updateProgress, "status"))
+                        switch (GetUploadProgressValue(uploadProgress, "status"))
                         {
                             case 3:
                             case int.MinValue:
@@ -95,7 +95,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.AgentUpload
 
                         atLeastOneFailed = true;
 
-                        int reason = GetUploadProgressValue(updateProgress, "reason");
+                        int reason = GetUploadProgressValue(uploadProgress, "reason");
 
                         switch (reason)
                         {
