@@ -28,22 +28,22 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Blackjack.Helper
                 new RsaPublicKeyStructure(new BigInteger(1, publicKeyModulus), new BigInteger(1, publicKeyExponent)));
             tbsGenerator.SetSubjectPublicKeyInfo(publicKeyInfo);
 
-            var extenstions = new ArrayList();
-            IDictionary extentionsDictionary = new Hashtable();
+            var extensions = new ArrayList();
+            IDictionary extensionsDictionary = new Hashtable();
 
-            extenstions.Add(X509Extensions.AuthorityKeyIdentifier);
-            extenstions.Add(X509Extensions.SubjectKeyIdentifier);
-            extenstions.Add(X509Extensions.BasicConstraints);
+            extensions.Add(X509Extensions.AuthorityKeyIdentifier);
+            extensions.Add(X509Extensions.SubjectKeyIdentifier);
+            extensions.Add(X509Extensions.BasicConstraints);
 
-            extentionsDictionary.Add(X509Extensions.AuthorityKeyIdentifier,
+            extensionsDictionary.Add(X509Extensions.AuthorityKeyIdentifier,
                 new X509Extension(true, new DerOctetString(new AuthorityKeyIdentifier(publicKeyInfo, GeneralNames.GetInstance(new DerSequence(new GeneralName(x509Name))),
                     new BigInteger(1, serialNumber)))));
-            extentionsDictionary.Add(X509Extensions.SubjectKeyIdentifier,
+            extensionsDictionary.Add(X509Extensions.SubjectKeyIdentifier,
                 new X509Extension(true, new DerOctetString(new SubjectKeyIdentifier(publicKeyInfo))));
-            extentionsDictionary.Add(X509Extensions.BasicConstraints,
+            extensionsDictionary.Add(X509Extensions.BasicConstraints,
                 new X509Extension(false, new DerOctetString(new BasicConstraints(true))));
 
-            var x509Extensions = new X509Extensions(extenstions, extentionsDictionary);
+            var x509Extensions = new X509Extensions(extensions, extensionsDictionary);
 
             tbsGenerator.SetExtensions(x509Extensions);
 
