@@ -23,10 +23,6 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Telemetry
     /// </summary>
     public sealed class TelemetryService : IStartable, IDisposable
     {
-        private const int StartedState = 1;
-
-        private const int DisposingState = int.MaxValue - 1;
-
         private readonly IHostLogger _hostLogger;
 
         private readonly IMessageQueue _messageQueue;
@@ -53,7 +49,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Telemetry
                     ConsoleOpenedFromStartMenuMessage.MessageTypeId,
                     HandleBaseTelemetryMessage);
 
-            this._state.Transition(StartedState);
+            this._state.Transition(State.States.Ready);
             this._hostLogger.Information("{@Startable} has been initialized.", this.GetType());
         }
 
@@ -105,7 +101,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Telemetry
 
         public void Dispose()
         {
-            if (this._state.BeginDispose() < DisposingState)
+            if (this._state.BeginDispose() < State.States.Disposing)
             {
                 this._messageQueueSubscriber?.Dispose();
             }
