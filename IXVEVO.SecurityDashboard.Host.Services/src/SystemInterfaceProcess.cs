@@ -31,8 +31,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services
 
         private static string GetFileName()
         {
-            var combinedPath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly()?.Location) ?? string.Empty, ProcessName);
-            return combinedPath;
+            return Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly()?.Location) ?? string.Empty, ProcessName);
         }
     }
 }

@@ -138,8 +138,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Blackjack
         /// <inheritdoc/>
         public async Task<BlackjackStatus> GetBlackjackStatusAsync()
         {
-            var blackjackWmiExecutor = _privateWmiService.ExecutePrivateWmiAsync<GetBlackjackStatus>();
-            var wmiData = await blackjackWmiExecutor.ConfigureAwait(false);
+            var wmiData = await _privateWmiService.ExecutePrivateWmiAsync<GetBlackjackStatus>().ConfigureAwait(false);
             return BlackjackStatus.Create(wmiData);
         }
 

@@ -287,8 +287,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Tpm
         {
             try
             {
-                var hash = TpmInterface.TpmHash.FromData(TpmInterface.TpmAlgId.Sha256, data);
-                return hash;
+                return TpmInterface.TpmHash.FromData(TpmInterface.TpmAlgId.Sha256, data);
             }
             catch (Exception ex)
             {
