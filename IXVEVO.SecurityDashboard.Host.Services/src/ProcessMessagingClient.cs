@@ -49,11 +49,11 @@ namespace IXVEVO.SecurityDashboard.Host.Services
                     _namedPipeServer = new NamedPipeServer($"{PipeOptions.SystemInterfacePipeName}.{pid}", Role.Server, AdminOnlyPipeSecurity(), PipeDirection.InOut, 1);
                 }
 
-                using (var s_cts = new CancellationTokenSource())
+                using (var cts = new CancellationTokenSource())
                 {
-                    s_cts.CancelAfter(5000);
+                    cts.CancelAfter(5000);
 
-                    await _namedPipeServer.WaitForConnectionAsync(s_cts.Token).ConfigureAwait(false);
+                    await _namedPipeServer.WaitForConnectionAsync(cts.Token).ConfigureAwait(false);
                 }
 
                 HostLogger.Verbose("Initial connection with client established");
