@@ -47,7 +47,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Blackjack.WmiCommands
         {
             var data = new[] { _biosAuthLength }.Concat(_biosAuthBytes).ToArray();
 
-            if (_certificate.Length > CommandSize -(data.Length))
+            if (_certificate.Length > CommandSize - data.Length)
             {
                 throw new FormatException($"Certificate is longer than expected - Actual: {_certificate.Length} Expected: {CommandSize - data.Length}");
             }
