@@ -43,10 +43,10 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Wmi
                 throw new FormatException("Feature Byte data part is not a multiple of two");
             }
 
-            var byteStrings = parts[0].ToCharArray();
+            var hexDigits = parts[0].ToCharArray();
 
             // Validate the Checksum
-            var checksum = Checksum.Generate(byteStrings);
+            var checksum = Checksum.Generate(hexDigits);
 
             if (parts[1].Length < 2 || checksum[0] != parts[1][0] || checksum[1] != parts[1][1])
             {
