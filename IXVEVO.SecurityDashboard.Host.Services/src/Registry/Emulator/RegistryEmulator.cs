@@ -11,7 +11,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Registry.Emulator
     {
         private readonly ILogger _logger;
 
-        private readonly string _subKey = EmulatorKey.Location + @"RegistryEmulator";
+        private readonly string _emulatorKeyName = EmulatorKey.Location + @"RegistryEmulator";
         
         public RegistryEmulator(ILogger logger)
         {
@@ -54,7 +54,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Registry.Emulator
 
         public RegistryKey GetBaseKeyFromKeyName(string keyName, out string subKeyName)
         {
-            string path = _subKey + @"\" + HashHelper.GetHashString(keyName);
+            string path = _emulatorKeyName + @"\" + HashHelper.GetHashString(keyName);
             _logger.Verbose("Redirecting Path ({KeyName}) to ({KeyPath})", keyName, path);
             return RegistryHelper.GetBaseKeyFromKeyName(path, out subKeyName);
         }

@@ -9,7 +9,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Wmi.Emulator
 {
     public sealed class FeatureByteReaderEmulator : IFeatureByteReader
     {
-        private readonly string _subKey = $"{EmulatorKey.Location}FeatureByteReaderEmulator";
+        private readonly string _emulatorKeyName = $"{EmulatorKey.Location}FeatureByteReaderEmulator";
 
         /// <summary>
         /// Constructor
@@ -21,12 +21,12 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Wmi.Emulator
 
         public string GetFeatureByte()
         {
-            var featureByteHive = $@"{_subKey}\FEATURE_BYTE";
-            using var featureByteKey = RegistryHelper.GetBaseKeyFromKeyName(featureByteHive, out var featureByteSubKey)
+            var featureByteKeyName = $@"{_emulatorKeyName}\FEATURE_BYTE";
+            using var featureByteKey = RegistryHelper.GetBaseKeyFromKeyName(featureByteKeyName, out var featureByteSubKey)
                 .CreateSubKey(featureByteSubKey);
             if (featureByteKey is null)
             {
-                throw new InvalidConstraintException($"Could not create Registry Key: {featureByteHive}");
+                throw new InvalidConstraintException($"Could not create Registry Key: {featureByteKeyName}");
             }
 
             if(featureByteKey.GetValue("FEATURE_BYTE_STRING") is null)
